@@ -109,11 +109,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         /// <see cref="Generator.m_GeneratorSettings"/>.
         /// </summary>
         /// <returns>The tailored <i>SLDataGeneratorSettings</i>.</returns>
-        private SLDataGeneratorSettings Settings
+        private Internal.SLDataGeneratorSettings Settings
         {
             // Null if the base class holds settings of another type; every use of Settings would
             // then throw.
-            get { return m_GeneratorSettings as SLDataGeneratorSettings; }
+            get { return m_GeneratorSettings as Internal.SLDataGeneratorSettings; }
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             base.ClearDataStructure();
             // The generator version in the settings is the version of this assembly.
             System.Reflection.AssemblyName an = new System.Reflection.AssemblyName(Assembly.GetExecutingAssembly().FullName);
-            m_GeneratorSettings = new SLDataGeneratorSettings(
+            m_GeneratorSettings = new Internal.SLDataGeneratorSettings(
                             m_SendMessage,
                             "SLDataGenerator",
                             an.Version.ToString(),

@@ -14,7 +14,6 @@ using torneTec.FlexRayMM.MessageManager.Interfaces;
 using torneTec.FlexRayMM.MessageManager.Interfaces.BusSupervision;
 using torneTec.FlexRayMM.MessageManager.Interfaces.Settings;
 using torneTec.FlexRayMM.SLDataGenerator.Interfaces;
-using torneTec.FlexRayMM.SLDataGenerator.Interfaces.Internal;
 
 using torneTec.FlexRayMM.AbstractGenerator;
 using torneTec.FlexRayMM.AbstractGenerator.CommonHelpers;

@@ -53,7 +53,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             if (IsSync)
             {
                 result.Append(accessorObj.BusCfgGroundStateTaskIfc.Data.Id.GetValue(SyncTask));
-                m_Tasks.Add(new TaskStruct(lbusCfgData, SyncTask, ETaskType.Ground_State_Task, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
+                m_Tasks.Add(new TaskStruct(lbusCfgData, SyncTask, ETaskType.GroundStateTask, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
             }
             else
             {
@@ -67,7 +67,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                         // task in the list.
                         SetLastOffsetBeforeSyncTask(ApplicationTask);
                         result.Append(accessorObj.BusCfgApplicationTaskIfc.Data.Id.GetValue(iApplicationTasks.First()));
-                        m_Tasks.Add(new TaskStruct(lbusCfgData, ApplicationTask, ETaskType.Application_Task, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
+                        m_Tasks.Add(new TaskStruct(lbusCfgData, ApplicationTask, ETaskType.ApplicationTask, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
                     }
                 }
 
@@ -83,10 +83,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                             SetLastOffsetBeforeSyncTask(ComuunicationTask);
 
                             ECommunciationTaskType ctType = accessorObj.BusCfgCommunicationTaskIfc.Data.TaskType.GetValue(ComuunicationTask).Value;
-                            // Rx, handshake and status tasks become receive tasks. Every other
-                            // communication task type becomes an FTCOM communication task.
+                            // Rx, handshake and status tasks become dynamic tasks, written as "static".
+                            // Every other communication task type becomes a communication task, written as "dynamic".
                             ETaskType tType = (ctType == ECommunciationTaskType.Rx_Task || ctType == ECommunciationTaskType.Handshake_Task || ctType == ECommunciationTaskType.Status_Task)
-                                                ? ETaskType.Receive_Task : ETaskType.FTCOM_Communication_Task;
+                                                ? ETaskType.DynamicTask : ETaskType.CommunicationTask;
 
                             result.Append(accessorObj.BusCfgCommunicationTaskIfc.Data.Id.GetValue(iCommunicationTasks.First()));
                             m_FTComTasks.Add(new TaskStruct(lbusCfgData, ComuunicationTask, tType, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
