@@ -13,8 +13,8 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
         FIBEX_FrameNm = NM,
         XCPCommand,
         XCPResponse,
-        UseAsXCPDAQ,
-        UseAsXCPSTIM,
+        UseAsXCPSTIM = XCPCommand,
+        UseAsXCPDAQ = XCPResponse,
         FIBEX_FrameSampleFS_Transmit,
         FIBEX_FrameSampleFS_Receive
     }

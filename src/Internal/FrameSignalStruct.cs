@@ -139,13 +139,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                                             signalRef.Add(signalRefCandidate);
                                             signalCfg.Add(signalStruct.SignalConfiguration);
                                             // A signal with a name extension is always mapped to
-                                            // its own configuration frame, whatever mapping was
-                                            // requested.
+                                            // its own frame, whatever mapping was requested.
                                             parentFrameRef.Add(GetParentFrameRefList(lbusCfgData, lkMatrixData,
                                                                                         item, Receiving,
                                                                                         signalStruct.NameExtension.Length == 0 ?
                                                                                             mapping :
-                                                                                            ParentFrameMapping.Configuration,
+                                                                                            ParentFrameMapping.Frame,
                                                                                         FrameList, ECU, out currentSwitchCodes, p_accessorObj));
                                             switchCodes.Add(currentSwitchCodes);
                                         }
@@ -235,9 +234,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             List<int> parentFrameRef = new List<int>();
             SwitchCodesPerFrame = new List<List<int>>();
-            // Configuration mapping lists only the frame of this very instance with its single
-            // switch code; that reference can be 0 if the frame is not in FrameList.
-            if (Mapping == ParentFrameMapping.Configuration)
+            // Frame mapping lists only the frame of this very instance with its single switch
+            // code; that reference can be 0 if the frame is not in FrameList.
+            if (Mapping == ParentFrameMapping.Frame)
             {
                 IObjectBase parentFrame = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(ConfigSignalInstance).First();
                 FrameStruct currentFrameStruct = new FrameStruct(lbusCfgData, lkMatrixData, parentFrame, accessorObj);
@@ -251,8 +250,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 IObjectBase signal = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(ConfigSignalInstance).First();
                 foreach (IObjectBase instance in accessorObj.BusCfgSignaIfc.Relations.IsParentOfBusCfgSignalInstance.Children(signal))
                 {
-                    // The Configuration test here never holds, since that case returns through the
-                    // branch above; only the ECU check decides in practice.
+                    // Configuration mapping takes the frames of every instance, ECU mapping only
+                    // those of instances in this ECU.
                     if ((Mapping == ParentFrameMapping.ECU &&
                              IsSignalInstanceInECU(instance, ECU, Receiving, accessorObj)) ||
                         (Mapping == ParentFrameMapping.Configuration))
