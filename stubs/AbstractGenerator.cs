@@ -63,11 +63,10 @@ namespace torneTec.FlexRayMM.AbstractGenerator
         }
 
         /// <summary>
-        /// Resets the settings to the base parameters.
+        /// Resets the generator; a derived generator sets its own default settings.
         /// </summary>
         public virtual void ClearDataStructure()
         {
-            m_GeneratorSettings = new GeneratorSettings(m_SendMessage);
         }
 
         /// <summary>

@@ -15,20 +15,11 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
     public static class CommonDMChecker
     {
         /// <summary>
-        /// The channel ("A" or "B") of one HIL frame copy: the frame's own FlexRayChannelName, else the channel of
-        /// the controller of its buffer, else "A".
+        /// The channel ("A" or "B") of one HIL frame copy: the frame's own FlexRayChannelName, "A" when it has none.
         /// </summary>
         public static string GetFlexRayChannelNameOf(IObjectBase hilFrame)
         {
-            char? channelName = Value<char?>(hilFrame, "FlexRayChannelName");
-            if (channelName == null)
-            {
-                IObjectBase controller = Related(Buffer(hilFrame), "IsChildOfBusCfgCommunicationController").FirstOrDefault();
-                List<IObjectBase> channels = Related(controller, "IsChildOfBusCfgChannel").ToList();
-                if (channels.Count == 1)
-                    channelName = Value<char?>(channels[0], "FlexRayChannelName");
-            }
-            return (channelName ?? 'A').ToString();
+            return (Value<char?>(hilFrame, "FlexRayChannelName") ?? 'A').ToString();
         }
 
         /// <summary>

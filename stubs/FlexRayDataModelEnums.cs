@@ -80,11 +80,7 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
         Other,
         UInt8,
         UInt16,
-        UInt32,
         UInt64,
-        Int8,
-        Int16,
-        Int32,
         Int64,
         ByteArray
     }
@@ -139,7 +135,6 @@ namespace torneTec.FlexRayMM.FlexRayDataModel.Interfaces
     {
         A,
         B,
-        AB,
         Unknown
     }
 }
