@@ -37,7 +37,7 @@ namespace SLDataGenerator.Tests
 
             Assert.Equal("'GroundState'", run["configParam.timeTable(1).task(1).taskName"]);
             Assert.Equal("'gst_init();'", run["configParam.timeTable(1).task(1).taskEntryCCode"]);
-            Assert.Equal("[10]", run["configParam.timeTable(1).task(1).deadlineVec"]);
+            Assert.Equal("[4910]", run["configParam.timeTable(1).task(1).deadlineVec"]);
             Assert.Equal("'ApplTask'", run["configParam.timeTable(2).task(1).taskName"]);
             Assert.Equal("[100, 2600]", run["configParam.timeTable(2).task(1).startDelayVec"]);
             Assert.Equal("'appl_step();'", run["configParam.timeTable(2).task(1).taskCCode"]);
@@ -47,6 +47,9 @@ namespace SLDataGenerator.Tests
             Assert.Equal("[400]", run["configParam.timeTable(2).ftcomTask(1).startDelayVec"]);
             Assert.Equal("'BusRx'", run["configParam.timeTable(2).ftcomTask(2).taskName"]);
             Assert.Equal("'static'", run["configParam.timeTable(2).ftcomTask(2).taskType"]);
+            // Only the last start before the ground state task gets a deadline: 5 before it.
+            Assert.Equal("[0, 0]", run["configParam.timeTable(2).task(1).deadlineVec"]);
+            Assert.Equal("[4895]", run["configParam.timeTable(2).ftcomTask(2).deadlineVec"]);
             Assert.False(run.Has("configParam.timeTable(2).ftcomTask(3)"));
         }
 
