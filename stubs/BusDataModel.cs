@@ -1,7 +1,6 @@
 // Stand-in for the outside bus data model assemblies (TorneTec.Hbc.Data and torneTec.Bus.Common.*): both models
 // made small. An object has a kind, values by field name, parents, children and named references, and knows its
 // model; both models load from one plain JSON file.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -73,16 +72,14 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
     /// </summary>
     internal class BusObject : IObjectBase
     {
-        public BusObject(BusModel model, string id, string kind, Dictionary<string, JsonElement> values)
+        public BusObject(BusModel model, string kind, Dictionary<string, JsonElement> values)
         {
             Model = model;
-            Id = id;
             Kind = kind;
             Values = values;
         }
 
         public BusModel Model { get; }
-        public string Id { get; }
         public string Kind { get; }
         public Dictionary<string, JsonElement> Values { get; }
         public List<BusObject> Parents { get; } = new List<BusObject>();
@@ -163,7 +160,7 @@ namespace torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel
                             values[value.Name] = value.Value.Clone();
                     if (!values.ContainsKey("Id"))
                         values["Id"] = JsonSerializer.SerializeToElement(id);
-                    var obj = new BusObject(model, id, json.GetProperty("kind").GetString(), values);
+                    var obj = new BusObject(model, json.GetProperty("kind").GetString(), values);
                     byId.Add(id, obj);
                     model.Objects.Add(obj);
                     entries.Add((obj, json));
