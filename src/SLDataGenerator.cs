@@ -287,8 +287,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         {
             if (obj is String)
             {
-                // Quotes inside the string are not doubled for MATLAB.
-                return "'" + obj.ToString() + "'";
+                // Quotes inside the string are doubled for MATLAB.
+                return "'" + obj.ToString().Replace("'", "''") + "'";
             }
             else
                 if (obj is Boolean)

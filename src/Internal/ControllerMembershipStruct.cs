@@ -58,12 +58,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         }
 
         /// <summary>
-        /// Only tests for equality: unequal names always give 1 in both directions, so this gives
-        /// no consistent order and sorting keeps no defined sequence.
+        /// Orders by controller name, compared ordinally; equal names give 0.
         /// </summary>
         public int CompareTo(ControllerMembershipStruct other)
         {
-            int result = 1;
+            int result = String.CompareOrdinal(this.ControllerName, other.ControllerName);
             if (String.Equals(this.ControllerName, other.ControllerName))
             {
                 result = 0;

@@ -1160,10 +1160,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		}
 		public override int GetHashCode()
 		{
-			// The hash is taken from the bus-config frame Id, while Equals compares the K-Matrix
-			// frame Id. The two stay consistent only when equal K-Matrix Ids imply equal
-			// bus-config Ids.
-			return m_accessorObj.BusCfgFrameIfc.Data.Id.GetValue(m_Frame).GetHashCode();
+			// The hash is taken from the K-Matrix frame Id, the same Id that Equals compares.
+			return m_accessorObj.KMatrixFrameIfc.Data.Id.GetValue(m_ECUFrame).GetHashCode();
 		}
 
 

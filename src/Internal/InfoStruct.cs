@@ -101,9 +101,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             if (ecuNetwork != null && ecuNetwork.Count() > 0)
             {
                 m_FibexFileName = Path.GetFileName(m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileName.GetValue(ecuNetwork.First()));
-                // GetValue here yields a nullable date; .Value throws when the network file has no
-                // time stored, so only the file name and version survive a missing date.
-                m_fileDate      = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileTime.GetValue(ecuNetwork.First()).Value.ToString("dd.MM.yyyy HH:mm:ss");
+                // GetValue here yields a nullable date; a network file with no time stored leaves
+                // the date empty.
+                m_fileDate      = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileTime.GetValue(ecuNetwork.First())?.ToString("dd.MM.yyyy HH:mm:ss") ?? "";
                 m_fileVersion   = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileVersion.GetValue(ecuNetwork.First());
                 m_shortName     = m_accessorObj.BusCfgShortNameAccessor.GetValue(ecuNetwork.First());
                 m_longName      = m_accessorObj.KMatrixRootIfc.Data.LongNameEn.GetValue(ecuNetwork.First());

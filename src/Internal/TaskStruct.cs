@@ -365,13 +365,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// <returns>an string value of the task type</returns>
         private string GetTaskType()
         {
-            // Application and ground state tasks both map to "application", CommunicationTask maps
-            // to "dynamic", and every other type, DynamicTask included, maps to "static".
+            // Application and ground state tasks both map to "application", DynamicTask maps
+            // to "dynamic", and every other type, CommunicationTask included, maps to "static".
             if (this.m_Type.Equals(ETaskType.ApplicationTask) || this.m_Type.Equals(ETaskType.GroundStateTask))
             {
                 return "application";
             }
-            else if (this.m_Type.Equals(ETaskType.CommunicationTask))
+            else if (this.m_Type.Equals(ETaskType.DynamicTask))
             {
                 return "dynamic";
             }

@@ -83,10 +83,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                             SetLastOffsetBeforeSyncTask(ComuunicationTask);
 
                             ECommunciationTaskType ctType = accessorObj.BusCfgCommunicationTaskIfc.Data.TaskType.GetValue(ComuunicationTask).Value;
-                            // Rx, handshake and status tasks become dynamic tasks, written as "static".
-                            // Every other communication task type becomes a communication task, written as "dynamic".
+                            // Rx, handshake and status tasks become communication tasks, written as "static".
+                            // Every other communication task type becomes a dynamic task, written as "dynamic".
                             ETaskType tType = (ctType == ECommunciationTaskType.Rx_Task || ctType == ECommunciationTaskType.Handshake_Task || ctType == ECommunciationTaskType.Status_Task)
-                                                ? ETaskType.DynamicTask : ETaskType.CommunicationTask;
+                                                ? ETaskType.CommunicationTask : ETaskType.DynamicTask;
 
                             result.Append(accessorObj.BusCfgCommunicationTaskIfc.Data.Id.GetValue(iCommunicationTasks.First()));
                             m_FTComTasks.Add(new TaskStruct(lbusCfgData, ComuunicationTask, tType, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));

@@ -72,11 +72,14 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // Index minus 1 turns the 1-based value back into a list position; an index of 0
                 // (frame not found) would give -1 and throw.
                 FrameStruct fs = (FrameStruct)writableFrames[rxFrameIdx - 1];
-                // Frames without an ignore value add nothing, so rxIgnore can be shorter than rx
-                // and lose alignment.
+                // Frames without an ignore value add 0, so rxIgnore stays aligned with rx.
                 if (fs.IgnoreUpdateBit.HasValue)
                 {
                     this.rxIgnoreUpdateBitFlags.Add(Convert.ToInt32(fs.IgnoreUpdateBit));
+                }
+                else
+                {
+                    this.rxIgnoreUpdateBitFlags.Add(0);
                 }
             }
         }

@@ -1,5 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using torneTec.Bus.Common.BusDataAccessSupporter.Interfaces.FlexRayDataModel;
+using torneTec.FlexRayMM.SLDataGenerator;
+using torneTec.FlexRayMM.SLDataGenerator.Internal;
 using Xunit;
 
 namespace SLDataGenerator.Tests
@@ -55,6 +59,13 @@ namespace SLDataGenerator.Tests
             });
             Assert.Equal("'2'", withoutReceiver["configParam.membership(1).id"]);
             Assert.False(withoutReceiver.Has("configParam.membership(2)"));
+
+            // Controller records of different names order one way round.
+            ModelFile modelFile = ModelFile.Load(Path.Combine(AppContext.BaseDirectory, "model.json"));
+            var accessors = new BDASAccessors(modelFile.BusCfg, modelFile.KMatrix);
+            ControllerMembershipStruct[] controllers = modelFile.BusCfg.Entities.CommunicationController.TopNodes
+                .Select(controller => new ControllerMembershipStruct(modelFile.BusCfg, controller, accessors)).ToArray();
+            Assert.Equal(-Math.Sign(controllers[1].CompareTo(controllers[0])), Math.Sign(controllers[0].CompareTo(controllers[1])));
         }
 
         [Fact]

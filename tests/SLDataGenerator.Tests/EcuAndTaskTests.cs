@@ -25,9 +25,18 @@ namespace SLDataGenerator.Tests
             Assert.Equal("'AB'", run["configParam.ecu(2).task.ecuSub(1).tx(1).channelID"]);
             Assert.Equal("[]", run["configParam.ecu(2).static.tx"]);
             Assert.Equal("[2]", run["configParam.ecu(2).updateBit.tx"]);
+            Assert.Equal("[2]", run["configParam.ecu(1).updateBit.rx"]);
             // Tester's monitored port.
             Assert.Equal("3", run["configParam.ecu(3).monitor.rx(1).frameRef"]);
             Assert.Equal("6", run["configParam.ecu(3).monitor.NM(1).frameRef"]);
+
+            // A received frame with no ignore value still gets its flag, so rxIgnore stays aligned with rx.
+            Generation noIgnoreValue = Generation.Run(model =>
+            {
+                Generation.Values(model, "hf_engine_A").Remove("IgnoreUpdateBit");
+                Generation.Values(model, "hf_engine_B").Remove("IgnoreUpdateBit");
+            });
+            Assert.Equal("[0]", noIgnoreValue["configParam.ecu(1).updateBit.rxIgnore"]);
         }
 
         [Fact]

@@ -35,6 +35,11 @@ namespace SLDataGenerator.Tests
             Assert.Equal("{'CRC8', 'CRC16'}", run["configParam.crc.typeList"]);
             Assert.Equal("return", run.Lines.Last());
             Assert.Contains("SingleArgumentFileCreationSuccessfull: " + run.FilePath, run.Messages.Select(m => m.Replace("/./", "/")));
+
+            // A network file without a stored time keeps its other rows.
+            Generation noFileTime = Generation.Run(model => Generation.Values(model, "km_root").Remove("ECUNetworkFileTime"));
+            Assert.Equal("''", noFileTime["configParam.info.fibexFileDate"]);
+            Assert.Equal("'DemoNetwork.xml'", noFileTime["configParam.info.fibexFileName"]);
         }
 
         [Fact]
