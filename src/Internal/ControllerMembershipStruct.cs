@@ -62,12 +62,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// </summary>
         public int CompareTo(ControllerMembershipStruct other)
         {
-            int result = String.CompareOrdinal(this.ControllerName, other.ControllerName);
-            if (String.Equals(this.ControllerName, other.ControllerName))
-            {
-                result = 0;
-            }
-            return result;
+            return String.CompareOrdinal(this.ControllerName, other.ControllerName);
         }
 
         public int CompareTo(object obj)

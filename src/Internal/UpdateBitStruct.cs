@@ -73,14 +73,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // (frame not found) would give -1 and throw.
                 FrameStruct fs = (FrameStruct)writableFrames[rxFrameIdx - 1];
                 // Frames without an ignore value add 0, so rxIgnore stays aligned with rx.
-                if (fs.IgnoreUpdateBit.HasValue)
-                {
-                    this.rxIgnoreUpdateBitFlags.Add(Convert.ToInt32(fs.IgnoreUpdateBit));
-                }
-                else
-                {
-                    this.rxIgnoreUpdateBitFlags.Add(0);
-                }
+                this.rxIgnoreUpdateBitFlags.Add(Convert.ToInt32(fs.IgnoreUpdateBit.GetValueOrDefault()));
             }
         }
 
