@@ -43,10 +43,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		/// <summary>
 		/// Initializes a new instance of the <see cref="FrameStruct"/> class.
 		/// </summary>
-		public FrameStruct(IBusCfgData lbusCfgData, IKMatrixData lkMatrixData, IObjectBase ConfigFrame, BDASAccessors accessorObj)
+		public FrameStruct(IBusCfgData lbusCfgData, IKMatrixData lkMatrixData, IObjectBase configFrame, BDASAccessors accessorObj)
 		{
 			m_accessorObj = accessorObj;
-			m_Frame = ConfigFrame;
+			m_Frame = configFrame;
 			// Every config frame must have at least one ECU frame reference. First() throws
 			// otherwise, and all K-Matrix lookups in this class go through m_ECUFrame.
 			m_ECUFrame = accessorObj.BusCfgFrameIfc.Relations.ECUFrameRef.Children(m_Frame).First();
@@ -80,8 +80,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		#region public Methods
 		/// <summary>
 		/// Returns one frame type per transmission mode, in the same order as frameCT: mode 1 (TM
-		/// true) first, then mode 0 (TM false) when there are no sending sub-frames. The parameters
-		/// are not read; the instance fields are used.
+		/// true) first, then mode 0 (TM false) when there are no sending sub-frames. The ecuFrame
+		/// parameter is not read; m_ECUFrame is used.
 		/// </summary>
 		public string[] GetFrameTypes(IObjectBase ecuFrame, BDASAccessors accessorObj)
 		{
@@ -402,13 +402,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 							}
 
 							int commonECUCount = 0;
-							string commomECU=string.Empty;
+							string commonECU=string.Empty;
 							foreach (string kmecu in kmPorts)
 							{
 								if (cmPorts.Contains(kmecu))
 								{
 									commonECUCount++;
-									commomECU = kmecu;
+									commonECU = kmecu;
 								}
 							}
 
@@ -417,7 +417,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 							// through to "<not_defined>".
 							if(commonECUCount==1)
 							{
-								return commomECU;
+								return commonECU;
 							}
 						}
 					} 
@@ -440,14 +440,14 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		{
 			get
 			{
-				IList<IObjectBase> connectedController = CommonHelper.GetConnectedChannels(m_ECUFrame,m_accessorObj);
+				IList<IObjectBase> connectedChannels = CommonHelper.GetConnectedChannels(m_ECUFrame,m_accessorObj);
 				StringBuilder channelNames = new StringBuilder();
-				foreach (IObjectBase controller in connectedController)
+				foreach (IObjectBase channel in connectedChannels)
 				{
 					// Channel names are concatenated with no separator, in the order returned by
 					// the helper; two channels give, for example, "AB". An unset channel name
 					// throws on .Value.
-					channelNames.Append(m_accessorObj.KMatrixChannelIfc.Data.FlexRayChannelName.GetValue(controller).Value.ToString());
+					channelNames.Append(m_accessorObj.KMatrixChannelIfc.Data.FlexRayChannelName.GetValue(channel).Value.ToString());
 				}
 				return channelNames.ToString();
 			}
@@ -520,7 +520,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		private int GetPayloadLengthManipulableSwitch(bool isSending)
 		{
 			string switchValue = "None";
-			int switchID = 0;
+			int switchCount = 0;
 			
 			if (isSending)
 			{
@@ -532,7 +532,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 					if (m_accessorObj.BusCfgFrameIfc.Data.IsTXPayloadLengthManipulable.GetValue(m_Frame).Value)
 					{
 						// An unset (null) manipulable flag counts the same as false.
-						switchID = switchID + 1;
+						switchCount = switchCount + 1;
 					}
 				}
 			}
@@ -542,7 +542,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 				{
 					if (m_accessorObj.BusCfgFrameIfc.Data.IsRXPayloadLengthManipulable.GetValue(m_Frame).Value)
 					{
-						switchID = switchID + 1;
+						switchCount = switchCount + 1;
 					}
 				}
 			}
@@ -555,7 +555,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                     {
                         if (m_accessorObj.BusCfgOutPortIfc.Data.TXPayloadLengthPort.GetValue(port).Value)
                         {
-                            switchID = switchID + 1;
+                            switchCount = switchCount + 1;
                             // At most one port is counted, however many ports have the flag set,
                             // which keeps the total at 2 or below.
                             break;
@@ -565,21 +565,21 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             }
             else
             {
-                IEnumerable<IObjectBase> recievePorts = m_accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgInPort.Children(m_Frame);
-                foreach (IObjectBase port in recievePorts)
+                IEnumerable<IObjectBase> receivePorts = m_accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgInPort.Children(m_Frame);
+                foreach (IObjectBase port in receivePorts)
                 {
                     if (m_accessorObj.BusCfgInPortIfc.Data.RXPayloadLengthPort.GetValue(port) != null)
                     {
                         if (m_accessorObj.BusCfgInPortIfc.Data.RXPayloadLengthPort.GetValue(port).Value)
                         {
-                            switchID = switchID + 1;
+                            switchCount = switchCount + 1;
                             break;
                         }
                     }
                 }
             }
 
-			return switchID;
+			return switchCount;
 		}
 		#endregion
 
@@ -771,8 +771,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 IObjectBase timing = m_accessorObj.KMatrixFrameIfc.Relations.IsParentOfKMatrixAbsolutelyScheduledTiming.Children(m_ECUFrame).First();
                 if(m_accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing)!= null)
                 {
-                    int intValue = Convert.ToInt32(m_accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing).Value);
-                    return intValue != -1;
+                    int updateBitPosition = m_accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing).Value;
+                    return updateBitPosition != -1;
                 }
 
                 return false;
@@ -983,9 +983,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		#region default Modes
 
 		/// <summary>
-		/// The isSended argument is not read. Only the TX selector flag is used.
+		/// The forTXDirection argument is not read. Only the TX selector flag is used.
 		/// </summary>
-		public bool HasTMSelector(bool isSended)
+		public bool HasTMSelector(bool forTXDirection)
 		{
 			if (CommonHelper.HasTransmissionModes(m_kMatrixData,m_accessorObj))
 			{
@@ -1008,8 +1008,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 				if (timings != null && timings.Count() > 0)
 				{
 					IObjectBase timing=m_accessorObj.BusCfgFrameIfc.Relations.DefaultTransmissionModeTiming.Children(m_Frame).First();
-					uint mode =m_accessorObj.KMatrixTransmissionModeTimingIfc.Data.TransmissionMode.GetValue(timing).Value;
-					return Convert.ToUInt32(mode);
+					return m_accessorObj.KMatrixTransmissionModeTimingIfc.Data.TransmissionMode.GetValue(timing).Value;
 				}
 			}
 			// Mode 1 is the default when there are no transmission modes or no default-mode
@@ -1029,23 +1028,21 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 		{
 			get
 			{
-				bool sWControlModuleValue = false;
-				bool hardwareControlModuleValue = false;
+				bool hwEnable = false;
+				bool swEnable = false;
 				if (m_accessorObj.BusCfgFrameIfc.Data.InitSLModelStartHWEnable.GetValue(m_Frame) !=null)
 				{
-					// The variable named for SW is filled from the HW flag, and the one named for
-					// HW from the SW flag. The output order is therefore HW enable at index 0 and
-					// SW enable at index 1.
-					sWControlModuleValue = m_accessorObj.BusCfgFrameIfc.Data.InitSLModelStartHWEnable.GetValue(m_Frame).Value;
+					// The output order is HW enable at index 0 and SW enable at index 1.
+					hwEnable = m_accessorObj.BusCfgFrameIfc.Data.InitSLModelStartHWEnable.GetValue(m_Frame).Value;
 				}
 				if (m_accessorObj.BusCfgFrameIfc.Data.InitSLModelStartSWEnable.GetValue(m_Frame) != null)
 				{
-					hardwareControlModuleValue = m_accessorObj.BusCfgFrameIfc.Data.InitSLModelStartSWEnable.GetValue(m_Frame).Value;
+					swEnable = m_accessorObj.BusCfgFrameIfc.Data.InitSLModelStartSWEnable.GetValue(m_Frame).Value;
 				}
 				
 				int[] initialValues = new int[2];
-				initialValues[0] = Convert.ToInt32(sWControlModuleValue);
-				initialValues[1] = Convert.ToInt32(hardwareControlModuleValue);
+				initialValues[0] = Convert.ToInt32(hwEnable);
+				initialValues[1] = Convert.ToInt32(swEnable);
 				return initialValues;
 			}
 		}
@@ -1066,7 +1063,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 						{
 							// A TX membership value of 0 on any transceiver of any send port gives
 							// controller mode 1. An unset membership throws on .Value.
-							int membership = m_accessorObj.BusCfgECUMembershiprIfc.Data.TxCCMembership.GetValue(transceiver).Value;
+							int membership = m_accessorObj.BusCfgECUMembershipIfc.Data.TxCCMembership.GetValue(transceiver).Value;
 							if (membership == 0)
 							{
 								return 1;
@@ -1115,12 +1112,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 			// which may hold "NONE" entries.
 			if (CommonHelper.HasTransmissionModes(m_kMatrixData,m_accessorObj))
 			{
-				string[] frametype = GetFrameTypes(m_ECUFrame, m_accessorObj);
-				if (frametype.Count() > 0 && frametype[0].Equals("NONE") && HasSubFrames(true))
+				string[] frameTypes = GetFrameTypes(m_ECUFrame, m_accessorObj);
+				if (frameTypes.Count() > 0 && frameTypes[0].Equals("NONE") && HasSubFrames(true))
 				{
-					frametype=GetFrameTypes_WOT(m_ECUFrame, m_accessorObj);
+					frameTypes=GetFrameTypes_WOT(m_ECUFrame, m_accessorObj);
 				}
-				rows.Add(AttributeRowFactory.CreateAttributeRow("frameType", frametype, RowType.Array));
+				rows.Add(AttributeRowFactory.CreateAttributeRow("frameType", frameTypes, RowType.Array));
 			}
 			else
 			{
@@ -1150,9 +1147,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 			// Equality is decided by the K-Matrix frame Id of the ECU frame, not by object
 			// identity. Two structs wrapping different config frames that map to the same ECU
 			// frame Id compare equal.
-			string otherECUFrame = m_accessorObj.KMatrixFrameIfc.Data.Id.GetValue(other.m_ECUFrame);
-			string ECUFrame = m_accessorObj.KMatrixFrameIfc.Data.Id.GetValue(m_ECUFrame);
-			return otherECUFrame.Equals(ECUFrame);
+			string otherId = m_accessorObj.KMatrixFrameIfc.Data.Id.GetValue(other.m_ECUFrame);
+			string ownId = m_accessorObj.KMatrixFrameIfc.Data.Id.GetValue(m_ECUFrame);
+			return otherId.Equals(ownId);
 		}
 		public override bool Equals(object obj)
 		{
@@ -1196,7 +1193,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 			}
 			else
 			{
-				// Any non-FrameStruct argument, including null, sorts before this frame.
+				// Any non-FrameStruct argument, including null, sorts after this frame.
 				return -1;
 			}
 		}

@@ -213,9 +213,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         public bool Equals(XCPFrameStruct other)
         {
             // Other's id is compared with Equals, so a null id on the other frame throws.
-            String id = this.accessorObj.KMatrixFrameIfc.Data.Id.GetValue(other.m_ECUFrame);
-            String id1 = this.accessorObj.KMatrixFrameIfc.Data.Id.GetValue(this.m_ECUFrame);
-            return id.Equals(id1);
+            String otherId = this.accessorObj.KMatrixFrameIfc.Data.Id.GetValue(other.m_ECUFrame);
+            String ownId = this.accessorObj.KMatrixFrameIfc.Data.Id.GetValue(this.m_ECUFrame);
+            return otherId.Equals(ownId);
         }
 
         public override bool Equals(object obj)
@@ -443,7 +443,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// </summary>
         private bool XCPECUFrameIsConnectedWithPortsAndTasks(IEnumerable<IObjectBase> hilPorts, IObjectBase xcpFrame)
         {            
-            IList<IObjectBase> connectedTaskWithECU = new List<IObjectBase>();
+            IList<IObjectBase> taskPortsOfECU = new List<IObjectBase>();
             foreach (IObjectBase port in hilPorts)
             {
                 // First() throws when a port has no ECU reference, even if the port is skipped
@@ -453,14 +453,14 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 {                    
                     if (itsECU.Equals(this.ecu))
                     {
-                        connectedTaskWithECU.Add(port);
+                        taskPortsOfECU.Add(port);
                     }
                 }                
             }
 
-            foreach (IObjectBase task in connectedTaskWithECU)
+            foreach (IObjectBase port in taskPortsOfECU)
             {
-                IEnumerable<IObjectBase> allFrames = this.accessorObj.BusCfgAbstractPortIfc.Relations.IsParentOfBusCfgFrame.Children(task);
+                IEnumerable<IObjectBase> allFrames = this.accessorObj.BusCfgAbstractPortIfc.Relations.IsParentOfBusCfgFrame.Children(port);
                 foreach (IObjectBase frame in allFrames)
                 {
                     IObjectBase itsEcuFrame = this.accessorObj.BusCfgFrameIfc.Relations.ECUFrameRef.Children(frame).First();
@@ -492,9 +492,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 }
             }
 
-            foreach (IObjectBase txPorts in outPorts)
+            foreach (IObjectBase txPort in outPorts)
             {
-                if (this.PortIsConnectedWithECU(txPorts, this.ecu))
+                if (this.PortIsConnectedWithECU(txPort, this.ecu))
                 {
                     connectedWithTxPort = true;
                     break;
