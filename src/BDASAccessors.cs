@@ -41,9 +41,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             BusCfgShortNameAccessor = busCfgData.Entities.Element.Data.ShortName;
             BusCfgAbstractTaskIfc = busCfgData.Entities.AbstractTask;
             BusCfgChannelIfc = busCfgData.Entities.Channel;
-            BusCfgECUMembershiprIfc = busCfgData.Entities.ECUMembership;
+            BusCfgECUMembershipIfc = busCfgData.Entities.ECUMembership;
             BusCfgSignalInstanceIfc = busCfgData.Entities.SignalInstance;
-            BusCfgSignaIfc = busCfgData.Entities.Signal;
+            BusCfgSignalIfc = busCfgData.Entities.Signal;
 
 
 
@@ -66,7 +66,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             KMatrixSubFrameIfc = kMatrixData.Entities.SubFrame;
             KMatrixOutPortIfc = kMatrixData.Entities.OutPort;
             KMatrixSignalIfc = kMatrixData.Entities.Signal;
-            KMatrixSignaInstancelIfc = kMatrixData.Entities.SignalInstance;
+            KMatrixSignalInstanceIfc = kMatrixData.Entities.SignalInstance;
             KMatrixCodingIfc = kMatrixData.Entities.Coding;
             // This is the K-matrix counterpart of the short-name accessor and must not be mixed
             // with objects from the bus configuration.
@@ -83,7 +83,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
 
 
 
-        #region bus config relavent properties
+        #region bus config relevant properties
 
         internal IBusCfgChannel BusCfgChannelIfc
         {
@@ -121,7 +121,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             private set;
         }
 
-        internal IBusCfgECUMembership BusCfgECUMembershiprIfc
+        internal IBusCfgECUMembership BusCfgECUMembershipIfc
         {
             get;
             private set;
@@ -193,7 +193,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             private set;
         }
 
-        internal IBusCfgSignal BusCfgSignaIfc
+        internal IBusCfgSignal BusCfgSignalIfc
         {
             get;
             private set;
@@ -292,7 +292,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             private set;
         }
 
-        internal IKMatrixSignalInstance KMatrixSignaInstancelIfc
+        internal IKMatrixSignalInstance KMatrixSignalInstanceIfc
         {
             get;
             private set;

@@ -61,8 +61,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             // First() throws when the frame has no ECU frame reference. The same applies to the
             // First() calls on relations further down.
             IObjectBase ecuFrame = accessorObj.BusCfgFrameIfc.Relations.ECUFrameRef.Children(hilFrame).First();
-            EFrameContentType EType = (EFrameContentType)accessorObj.KMatrixFrameIfc.Data.FrameContentType.GetValue(ecuFrame);
-            return EType;
+            return (EFrameContentType)accessorObj.KMatrixFrameIfc.Data.FrameContentType.GetValue(ecuFrame);
         }
 
         /// <summary>
@@ -72,8 +71,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// <returns>The ECU signal which is attached to the given Hil Signal</returns>
         internal static IObjectBase GetEcuSignal(IObjectBase hilSignalInstance, BDASAccessors bdasAccessors)
         {
-            IObjectBase busCfgSignalInstance = bdasAccessors.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(hilSignalInstance).First();
-            IObjectBase ecuSignal = bdasAccessors.BusCfgSignaIfc.Relations.ECUSignalRef.Children(busCfgSignalInstance).First();
+            IObjectBase busCfgSignal = bdasAccessors.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(hilSignalInstance).First();
+            IObjectBase ecuSignal = bdasAccessors.BusCfgSignalIfc.Relations.ECUSignalRef.Children(busCfgSignal).First();
             return ecuSignal;
         }
 
@@ -93,10 +92,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             }
 
             IObjectBase ecuSignal = GetEcuSignal(hilSignalInstance, bdasAccessors);
-            IObjectBase busCfgSignalInstance = bdasAccessors.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(hilSignalInstance).First();
+            IObjectBase busCfgFrame = bdasAccessors.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(hilSignalInstance).First();
             // Only the sender count on the signal's FlexRay channel is checked. Exactly one sender
             // returns false.
-            if (CommonDMChecker.GetSendingEcusOfKmatrixSignal(ecuSignal, true, CommonDMChecker.GetFlexRayChannelNameOf(busCfgSignalInstance)).Count() > 1)
+            if (CommonDMChecker.GetSendingEcusOfKmatrixSignal(ecuSignal, true, CommonDMChecker.GetFlexRayChannelNameOf(busCfgFrame)).Count() > 1)
             {
                 return true;
             }
@@ -111,9 +110,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         internal static bool IsNM(IObjectBase hilSignalInstance, BDASAccessors bdasAccessors)
         {
             IObjectBase ecuSignalInstance = bdasAccessors.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(hilSignalInstance).First();
-            IObjectBase kMatrixSignalInstance = bdasAccessors.KMatrixSignaInstancelIfc.Relations.IsChildOfKMatrixFrame.Children(ecuSignalInstance).First();
-            EFrameContentType eCUFrameType = (EFrameContentType)bdasAccessors.KMatrixFrameIfc.Data.FrameContentType.GetValue(kMatrixSignalInstance);
-            if (eCUFrameType == EFrameContentType.FIBEX_FrameNm)
+            IObjectBase kMatrixFrame = bdasAccessors.KMatrixSignalInstanceIfc.Relations.IsChildOfKMatrixFrame.Children(ecuSignalInstance).First();
+            EFrameContentType ecuFrameType = (EFrameContentType)bdasAccessors.KMatrixFrameIfc.Data.FrameContentType.GetValue(kMatrixFrame);
+            if (ecuFrameType == EFrameContentType.FIBEX_FrameNm)
             {
                 return true;
             }
@@ -128,22 +127,20 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// <returns>The ECU sender (or null)</returns>
         internal static IObjectBase GetECUForSignalAPIExtension(IObjectBase hilSignalInstance, BDASAccessors bdasAccessors)
         {
-            IObjectBase ecuSignal = null;
-
-            IObjectBase busCfgSignalInstance = bdasAccessors.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(hilSignalInstance).First();
-            IObjectBase busCfgSignalInstanceFrame = bdasAccessors.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(hilSignalInstance).First();
+            IObjectBase ecuSignalInstance = bdasAccessors.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(hilSignalInstance).First();
+            IObjectBase busCfgFrame = bdasAccessors.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(hilSignalInstance).First();
             /*
                 In case of SignalAPIExtension signals sent by more than one ECU, take over one of these sending ECU of the signal
              */
-            ecuSignal = CommonDMChecker.GetSendingEcuOfKmatrixSignalInstance(busCfgSignalInstance, true, CommonDMChecker.GetFlexRayChannelNameOf(busCfgSignalInstanceFrame)).FirstOrDefault();
+            IObjectBase sendingEcu = CommonDMChecker.GetSendingEcuOfKmatrixSignalInstance(ecuSignalInstance, true, CommonDMChecker.GetFlexRayChannelNameOf(busCfgFrame)).FirstOrDefault();
 
             // A sender is returned only for NM signals or non-XCP signals sent by more than one
             // ECU. Every other signal gets null, even when a sender was found.
             if (IsSendedFromMoreThanOneEcuAndIsNotXCP(hilSignalInstance, bdasAccessors) || IsNM(hilSignalInstance, bdasAccessors))
             {
-                if (ecuSignal != null)
+                if (sendingEcu != null)
                 {
-                    return ecuSignal;
+                    return sendingEcu;
                 }
             }
             return null;
@@ -158,10 +155,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// <returns>The ECU qualifier as a string</returns>
         internal static string GetSignalECUQualifier(IObjectBase hilSignalInstance, BDASAccessors bdasAccessors)
         {
-            string prefix = "";
+            string qualifier = "";
             //Get ECU qualifier if it's an SAPI signal
-            IObjectBase sendingECU = null;
-            sendingECU = GetECUForSignalAPIExtension(hilSignalInstance, bdasAccessors);
+            IObjectBase sendingECU = GetECUForSignalAPIExtension(hilSignalInstance, bdasAccessors);
             if (IsSendedFromMoreThanOneEcuAndIsNotXCP(hilSignalInstance, bdasAccessors) || IsNM(hilSignalInstance, bdasAccessors))
             {
                 if (sendingECU != null)
@@ -169,10 +165,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                     // The qualifier has the form "_<name>", for example "_<ECU1>" for a sender
                     // whose short name is ECU1. Signals without a qualifying sender get an empty
                     // string.
-                    prefix = "_<" + bdasAccessors.KMatrixShortNameAccessor.GetValue(sendingECU) + ">";
+                    qualifier = "_<" + bdasAccessors.KMatrixShortNameAccessor.GetValue(sendingECU) + ">";
                 }
             }
-            return prefix;
+            return qualifier;
         }
 
         /// <summary>
@@ -846,11 +842,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             bool returnValue = false;
             IObjectBase signalInstance = accessorObj.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(configSignalInstance).First();
-            if (accessorObj.KMatrixSignaInstancelIfc.Data.UpdateBitPosition.GetValue(signalInstance) != null)
+            if (accessorObj.KMatrixSignalInstanceIfc.Data.UpdateBitPosition.GetValue(signalInstance) != null)
             {
                 // An update bit position of 0 or more means the signal has an update bit. A null
                 // or negative position means it has none.
-                if (Convert.ToInt64(accessorObj.KMatrixSignaInstancelIfc.Data.UpdateBitPosition.GetValue(signalInstance).Value) >= 0)
+                if (Convert.ToInt64(accessorObj.KMatrixSignalInstanceIfc.Data.UpdateBitPosition.GetValue(signalInstance).Value) >= 0)
                 {
                     returnValue = true;
                 }

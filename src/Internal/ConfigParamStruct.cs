@@ -601,7 +601,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         private static bool IsOnlyXcpSignalInstance(IObjectBase configSigInst, BDASAccessors accessorObj)
         {
             IObjectBase signa = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(configSigInst).First();
-            foreach (IObjectBase signaInst in accessorObj.BusCfgSignaIfc.Relations.IsParentOfBusCfgSignalInstance.Children(signa))
+            foreach (IObjectBase signaInst in accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(signa))
             {
                 IObjectBase frame = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(signaInst).First();
                 if (IsXcpFrame(frame, accessorObj) == false)

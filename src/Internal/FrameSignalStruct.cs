@@ -185,7 +185,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         private static List<int> GetSwitchCodes(IObjectBase ConfigSignal, IObjectBase ConfigFrame, BDASAccessors accessorObj)
         {
             List<int> selectedSwitchCodes = new List<int>();
-            foreach (IObjectBase signalInstance in accessorObj.BusCfgSignaIfc.Relations.IsParentOfBusCfgSignalInstance.Children(ConfigSignal))
+            foreach (IObjectBase signalInstance in accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(ConfigSignal))
             {
                 if (accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(signalInstance).First() == ConfigFrame)
                 {
@@ -210,7 +210,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             IObjectBase ECUSigInst = accessorObj.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(ConfigSigInst).First();
 
-            IEnumerable<IObjectBase> signalInstanceList = accessorObj.KMatrixSignaInstancelIfc.Relations.IsChildOfKMatrixSubFrame.Children(ECUSigInst);
+            IEnumerable<IObjectBase> signalInstanceList = accessorObj.KMatrixSignalInstanceIfc.Relations.IsChildOfKMatrixSubFrame.Children(ECUSigInst);
 
             if (signalInstanceList != null && signalInstanceList.Count() > 0)
             {
@@ -248,7 +248,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             else
             {
                 IObjectBase signal = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(ConfigSignalInstance).First();
-                foreach (IObjectBase instance in accessorObj.BusCfgSignaIfc.Relations.IsParentOfBusCfgSignalInstance.Children(signal))
+                foreach (IObjectBase instance in accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(signal))
                 {
                     // Configuration mapping takes the frames of every instance, ECU mapping only
                     // those of instances in this ECU.

@@ -76,7 +76,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             // signal on different ECUs therefore get distinct IDs.
             elementID = accessorObj.BusCfgShortNameAccessor.GetValue(configSignal) + this.NameExtension;
 
-            ecuSignal = accessorObj.BusCfgSignaIfc.Relations.ECUSignalRef.Children(configSignal).First();
+            ecuSignal = accessorObj.BusCfgSignalIfc.Relations.ECUSignalRef.Children(configSignal).First();
             ecuCoding = accessorObj.KMatrixSignalIfc.Relations.IsParentOfKMatrixCoding.Children(ecuSignal).First();
             
             // The configuration is computed once here. Later changes to the model are not
@@ -127,7 +127,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
 
                     IObjectBase configSignal = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(m_ConfigSignalInstance).First();
-                    configSigInstances = accessorObj.BusCfgSignaIfc.Relations.IsParentOfBusCfgSignalInstance.Children(configSignal);
+                    configSigInstances = accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(configSignal);
                 }
 
 
@@ -176,7 +176,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 else
                 {
                     IObjectBase configSignal = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(m_ConfigSignalInstance).First();
-                    configSigInstances = accessorObj.BusCfgSignaIfc.Relations.IsParentOfBusCfgSignalInstance.Children(configSignal);
+                    configSigInstances = accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(configSignal);
                 }
                 IObjectBase ecuPort = accessorObj.BusCfgAbstractPortIfc.Relations.ECURef.Children(m_ConfigPort).First();
 
@@ -199,7 +199,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             get
             {
-                return accessorObj.BusCfgSignaIfc.Data.ValidityPort.GetValue(configSignal).Value;
+                return accessorObj.BusCfgSignalIfc.Data.ValidityPort.GetValue(configSignal).Value;
             }
         }
 
@@ -291,16 +291,16 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // Types treated as 64-bit, including ASCII, Other and byte arrays, are written as
                 // a byte list rather than a scalar string.
                 if (Is64BitDataType(coding, DataType.Physical, accessorObj))
-                    initValue = ConvertToUInt8Representation(accessorObj.BusCfgSignaIfc.Data.PhysicalDefaultValue.GetValue(configSignal));
+                    initValue = ConvertToUInt8Representation(accessorObj.BusCfgSignalIfc.Data.PhysicalDefaultValue.GetValue(configSignal));
                 else
-                    initValue = CommonHelper.ParameterValueToString(accessorObj.BusCfgSignaIfc.Data.PhysicalDefaultValue.GetValue(configSignal));
+                    initValue = CommonHelper.ParameterValueToString(accessorObj.BusCfgSignalIfc.Data.PhysicalDefaultValue.GetValue(configSignal));
             }
             else
             {
                 if (Is64BitDataType(coding, DataType.Coded, accessorObj))
-                    initValue = ConvertToUInt8Representation(accessorObj.BusCfgSignaIfc.Data.CodedDefaultValue.GetValue(configSignal));
+                    initValue = ConvertToUInt8Representation(accessorObj.BusCfgSignalIfc.Data.CodedDefaultValue.GetValue(configSignal));
                 else
-                    initValue = CommonHelper.ParameterValueToString(accessorObj.BusCfgSignaIfc.Data.CodedDefaultValue.GetValue(configSignal));
+                    initValue = CommonHelper.ParameterValueToString(accessorObj.BusCfgSignalIfc.Data.CodedDefaultValue.GetValue(configSignal));
             }
 
             return initValue;
@@ -613,7 +613,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         private bool DataTypeIsPhysical()
         {
 
-            EDataTypeTypes dataTypeType = accessorObj.BusCfgSignaIfc.Data.DefaultSLDataType.GetValue(configSignal).Value;
+            EDataTypeTypes dataTypeType = accessorObj.BusCfgSignalIfc.Data.DefaultSLDataType.GetValue(configSignal).Value;
             return EDataTypeTypes.Physical == dataTypeType;
         }
 
