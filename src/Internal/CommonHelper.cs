@@ -304,14 +304,14 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                         case EFrameTriggeringType.CyclicNmFrame:                        
                             if (accessorObj.BusCfgFrameIfc.Data.DefaultCyclicSwitchCode.GetValue(HILFrame) != null)
                             {
-                                uint default_SC = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultCyclicSwitchCode.GetValue(HILFrame).Value;
-                                defaultSwitchCodes[0] = (int)default_SC;
+                                uint defaultSwitchCode = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultCyclicSwitchCode.GetValue(HILFrame).Value;
+                                defaultSwitchCodes[0] = (int)defaultSwitchCode;
                                 // For cyclic types, the event slot repeats the cyclic code only
                                 // when the TX transmission-mode interface is enabled. Otherwise it
                                 // is -1. This reads .Value without a null check.
                                 if (accessorObj.BusCfgFrameIfc.Data.EnableTXTransmissionModesSLInterface.GetValue(HILFrame).Value)
                                 {
-                                    defaultSwitchCodes[1] = (int)default_SC;
+                                    defaultSwitchCodes[1] = (int)defaultSwitchCode;
                                 }
                                 else
                                 {
@@ -327,9 +327,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                         case EFrameTriggeringType.EventNmFrame:                        
                             if (accessorObj.BusCfgFrameIfc.Data.DefaultEventSwitchCode.GetValue(HILFrame) != null)
                             {
-                                uint default_SC = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultEventSwitchCode.GetValue(HILFrame).Value;
+                                uint defaultSwitchCode = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultEventSwitchCode.GetValue(HILFrame).Value;
                                 //Use -1 to show, that there is not such a value as this type of frame doesn't have a cyclic part
-                                defaultSwitchCodes[1] = (int)default_SC;
+                                defaultSwitchCodes[1] = (int)defaultSwitchCode;
                                 // Event-only types have no cyclic part, so slot 0 is forced to -1
                                 // even if it was set before.
                                 defaultSwitchCodes[0] = -1;
@@ -344,13 +344,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                             // A slot whose default is null stays -1.
                             if (accessorObj.BusCfgFrameIfc.Data.DefaultCyclicSwitchCode.GetValue(HILFrame) != null)
                             {
-                                uint default_SC = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultCyclicSwitchCode.GetValue(HILFrame).Value;
-                                defaultSwitchCodes[0] = (int)default_SC;
+                                uint defaultSwitchCode = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultCyclicSwitchCode.GetValue(HILFrame).Value;
+                                defaultSwitchCodes[0] = (int)defaultSwitchCode;
                             }
                             if (accessorObj.BusCfgFrameIfc.Data.DefaultEventSwitchCode.GetValue(HILFrame) != null)
                             {
-                                uint default_SC = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultEventSwitchCode.GetValue(HILFrame).Value;
-                                defaultSwitchCodes[1] = (int)default_SC;
+                                uint defaultSwitchCode = (uint)accessorObj.BusCfgFrameIfc.Data.DefaultEventSwitchCode.GetValue(HILFrame).Value;
+                                defaultSwitchCodes[1] = (int)defaultSwitchCode;
                             }
                             break;
                     }
@@ -426,8 +426,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // The channel id belongs to the parent frame, so it is the same for every
                 // subframe.
                 string channelID = GetChannelID(ecuFrame,accessorObj);
-                List<double> repeatingTimeRange = new List<double>();
-                repeatingTimeRange = GetRepeatingTimeRange_WOT(subFrame, lkMatrixData, channelID,accessorObj); 
+                List<double> repeatingTimeRange = GetRepeatingTimeRange_WOT(subFrame, lkMatrixData, channelID,accessorObj); 
                     if (repeatingTimeRange.Count > 0)
                     {
                         repeatingTimeRanges.Add(repeatingTimeRange.First());
@@ -496,7 +495,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             }else{
 
                 IEnumerable<IObjectBase> TMTimingList = GetEcuFrameTimingList(ecuFrame, accessorObj);
-                IObjectBase ECUTM;
+                IObjectBase cyclicTiming;
                 uint currentTM;
                 // Every timing entry whose mode matches adds its first cyclic repeating time.
                 // Duplicate modes therefore add several values. Entries without a cyclic timing or
@@ -506,13 +505,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                     currentTM = accessorObj.KMatrixTransmissionModeTimingIfc.Data.TransmissionMode.GetValue(TMTiming).Value;
                     if (currentTM == UserDefinedTransmissionMode)
                     {
-                        ECUTM = null;
                         if (accessorObj.KMatrixTransmissionModeTimingIfc.Relations.IsParentOfKMatrixCyclicControlledTiming.Children(TMTiming).Count() > 0)
                         {
-                            ECUTM = accessorObj.KMatrixTransmissionModeTimingIfc.Relations.IsParentOfKMatrixCyclicControlledTiming.Children(TMTiming).First();
-                            if (accessorObj.KMatrixCyclicControlledTimingIfc.Data.RepeatingTimeRangeValue.GetValue(ECUTM) != null)
+                            cyclicTiming = accessorObj.KMatrixTransmissionModeTimingIfc.Relations.IsParentOfKMatrixCyclicControlledTiming.Children(TMTiming).First();
+                            if (accessorObj.KMatrixCyclicControlledTimingIfc.Data.RepeatingTimeRangeValue.GetValue(cyclicTiming) != null)
                             {  
-                                double repeatingTimeRange = accessorObj.KMatrixCyclicControlledTimingIfc.Data.RepeatingTimeRangeValue.GetValue(ECUTM).Value;
+                                double repeatingTimeRange = accessorObj.KMatrixCyclicControlledTimingIfc.Data.RepeatingTimeRangeValue.GetValue(cyclicTiming).Value;
                                 repeatingTimeRanges.Add(repeatingTimeRange);
 
                             }
@@ -630,24 +628,24 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             int indexTxRx = 0;
             for (; indexTxRx < txrx.Count; indexTxRx++)
             {
-                FrameSignalStruct forEnumSigData = (FrameSignalStruct)txrx[indexTxRx];
+                FrameSignalStruct entry = (FrameSignalStruct)txrx[indexTxRx];
 
-                if (forEnumSigData.PDUMergeRef == -1)
+                if (entry.PDUMergeRef == -1)
                 {
                     for (int index = 0; index < txrx.Count; index++)
                     {
                         if (index != indexTxRx)
                         {
-                            FrameSignalStruct nextEnumSigData = (FrameSignalStruct)txrx[index];
+                            FrameSignalStruct partner = (FrameSignalStruct)txrx[index];
                             // A partner is the same frame seen on a different channel. Entries
                             // with equal FrameRef and equal ChannelID are never linked.
-                            if (forEnumSigData.FrameRef == nextEnumSigData.FrameRef && forEnumSigData.ChannelID != nextEnumSigData.ChannelID)
+                            if (entry.FrameRef == partner.FrameRef && entry.ChannelID != partner.ChannelID)
                             {
                                 // Indices are stored 1-based, so 0 can never name a list entry and
                                 // -1 still means "not linked". Example: entries at positions 0 and
                                 // 2 receive 3 and 1.
-                                forEnumSigData.PDUMergeRef = index + 1;
-                                nextEnumSigData.PDUMergeRef = indexTxRx + 1;
+                                entry.PDUMergeRef = index + 1;
+                                partner.PDUMergeRef = indexTxRx + 1;
                             }
                         }
                     }
@@ -658,11 +656,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // If several raw entries match, the last one wins.
                 for (int index = 0; index < txrxRaw.Count; index++)
                 {
-                    RawFrameStruct nextEnumSigData = (RawFrameStruct)txrxRaw[index];
-                    if (forEnumSigData.FrameRef == nextEnumSigData.FrameRef && forEnumSigData.ChannelID != nextEnumSigData.ChannelID)
+                    RawFrameStruct partner = (RawFrameStruct)txrxRaw[index];
+                    if (entry.FrameRef == partner.FrameRef && entry.ChannelID != partner.ChannelID)
                     {
-                        forEnumSigData.PDUMergeRawRef = index + 1;
-                        nextEnumSigData.PDUMergeRef = indexTxRx + 1;
+                        entry.PDUMergeRawRef = index + 1;
+                        partner.PDUMergeRef = indexTxRx + 1;
                     }
                 }
             }
@@ -673,19 +671,19 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             // through PDUMergeRawRef.
             for (indexTxRx = 0; indexTxRx < txrxRaw.Count; indexTxRx++)
             {
-                RawFrameStruct forEnumSigData = (RawFrameStruct)txrxRaw[indexTxRx];
+                RawFrameStruct entry = (RawFrameStruct)txrxRaw[indexTxRx];
 
-                if (forEnumSigData.PDUMergeRawRef == -1)
+                if (entry.PDUMergeRawRef == -1)
                 {
                     for (int index = 0; index < txrxRaw.Count; index++)
                     {
                         if (index != indexTxRx)
                         {
-                            RawFrameStruct nextEnumSigData = (RawFrameStruct)txrxRaw[index];
-                            if (forEnumSigData.FrameRef == nextEnumSigData.FrameRef && forEnumSigData.ChannelID != nextEnumSigData.ChannelID)
+                            RawFrameStruct partner = (RawFrameStruct)txrxRaw[index];
+                            if (entry.FrameRef == partner.FrameRef && entry.ChannelID != partner.ChannelID)
                             {
-                                forEnumSigData.PDUMergeRawRef = index + 1;
-                                nextEnumSigData.PDUMergeRawRef = indexTxRx + 1;
+                                entry.PDUMergeRawRef = index + 1;
+                                partner.PDUMergeRawRef = indexTxRx + 1;
                             }
                         }
                     }
@@ -720,39 +718,39 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 insertingList.Add(new FrameSignalStruct(lbusCfgData, lkMatrixData, configFrame, ecu, applTask, receiving, monitoring, mapping, frameList, signalList, settings, accessorObj));
             }
         }
-        internal static object[] ConvertListToArray(IList List)
+        internal static object[] ConvertListToArray(IList list)
         {
-            object[] ObjectList = new object[List.Count];
+            object[] objectArray = new object[list.Count];
             int index = 0;
-            foreach (object currentObject in List)
+            foreach (object currentObject in list)
             {
                 // Nested lists are turned into nested object arrays recursively. Other elements
                 // are copied by reference.
                 if (currentObject is IList)
                 {
-                    ObjectList[index] = ConvertListToArray((IList)currentObject);
+                    objectArray[index] = ConvertListToArray((IList)currentObject);
                 }
                 else
                 {
-                    ObjectList[index] = currentObject;
+                    objectArray[index] = currentObject;
                 }
                 index++;
             }
-            return ObjectList;
+            return objectArray;
         }
-        internal static string ParameterValueToString(object paramter)
+        internal static string ParameterValueToString(object parameter)
         {
-            if (paramter != null)
+            if (parameter != null)
             {
-                string tmp = paramter.ToString();
+                string text = parameter.ToString();
                 // Numeric text from the current culture may use a comma as the decimal separator.
                 // It is normalised to a dot, so 1,5 becomes 1.5. Other types are left as they are.
-                if (paramter.GetType() == typeof(float) || paramter.GetType() == typeof(Double) || paramter.GetType() == typeof(ulong) || paramter.GetType() == typeof(long))
+                if (parameter.GetType() == typeof(float) || parameter.GetType() == typeof(Double) || parameter.GetType() == typeof(ulong) || parameter.GetType() == typeof(long))
                 {
-                    tmp = tmp.Replace(',', '.');
-                    return tmp;
+                    text = text.Replace(',', '.');
+                    return text;
                 }
-                return tmp;
+                return text;
             }
             return "";
         }

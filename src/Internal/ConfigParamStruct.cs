@@ -109,7 +109,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             // Holds the second-channel partner of every common-buffer frame seen so far, so that
             // the pair is reported only once.
-            IList<IObjectBase> channelPorts = new List<IObjectBase>();
+            IList<IObjectBase> secondChannelFrames = new List<IObjectBase>();
 
             foreach (IObjectBase configFrame in lbusCfgData.Entities.Frame.TopNodes)
             {
@@ -119,7 +119,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // turns up later it is skipped.
                 if (CommonDMChecker.GetCommonBufferModeFrom(configFrame))
                 {
-                    if (channelPorts.Contains(configFrame))
+                    if (secondChannelFrames.Contains(configFrame))
                     {
                         continue;
                     }
@@ -127,8 +127,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                     {
                         // First() throws if a common-buffer frame has no related frame on the
                         // second channel.
-                        IObjectBase channelPort = this.accessorObj.BusCfgFrameIfc.Relations.RelatedHILFrameOnTheSecondChannel.Children(configFrame).First();
-                        channelPorts.Add(channelPort);
+                        IObjectBase secondChannelFrame = this.accessorObj.BusCfgFrameIfc.Relations.RelatedHILFrameOnTheSecondChannel.Children(configFrame).First();
+                        secondChannelFrames.Add(secondChannelFrame);
                     }
                 }
                 if (softwareDisable)
@@ -145,12 +145,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 // belongs to a communication task.
                 if ((isDisableable == true) && (true == this.IsConnectedWithTaskAndSending(configFrame)))
                 {
-                    FrameStruct tisCall = new FrameStruct(lbusCfgData, lkMatrixData, configFrame, this.accessorObj);
+                    FrameStruct frameStruct = new FrameStruct(lbusCfgData, lkMatrixData, configFrame, this.accessorObj);
                     {
                         // Lookup uses the Equals of FrameStruct, so a freshly built FrameStruct
                         // matches the one already in Frames. Frames missing from Frames, for
                         // example XCP frames that are exported elsewhere, give -1 and are dropped.
-                        int posInList = Frames.IndexOf(tisCall);
+                        int posInList = Frames.IndexOf(frameStruct);
                         if (posInList > -1)
                         {
                             // The stored position is 1-based. A frame at index 0 of Frames is
@@ -208,7 +208,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             {
                 int memVal = controllerkeyValue.Key;
 
-                // Only membership values of -1 or more are used. The controller dictionary never
+                // Only membership values of 0 or more are used. The controller dictionary never
                 // holds 0.
                 if (memVal > -1)
                 {
@@ -348,12 +348,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         private IList<IWritable> CreateSortedXCPFrameList(IKMatrixData lkMatrixData)
         {
             List<IWritable> xcpFrameList = new List<IWritable>();
-            foreach (IObjectBase c in lkMatrixData.Entities.Frame.TopNodes)
+            foreach (IObjectBase kMatrixFrame in lkMatrixData.Entities.Frame.TopNodes)
             {
-                EFrameContentType cType = this.accessorObj.KMatrixFrameIfc.Data.FrameContentType.GetValue(c).Value;
+                EFrameContentType cType = this.accessorObj.KMatrixFrameIfc.Data.FrameContentType.GetValue(kMatrixFrame).Value;
                 if (cType.Equals(EFrameContentType.XCPResponse) || cType.Equals(EFrameContentType.XCPCommand))
                 {
-                    XCPFrameStruct xcp = new XCPFrameStruct(lkMatrixData, c, this.accessorObj);
+                    XCPFrameStruct xcp = new XCPFrameStruct(lkMatrixData, kMatrixFrame, this.accessorObj);
                     if (false == xcpFrameList.Contains(xcp))
                     {
                         xcpFrameList.Add(xcp);
@@ -387,18 +387,18 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         private IList<IWritable> CreateECUList(IKMatrixData lkMatrixData, IBusCfgData lbusCfgData, SLDataGeneratorSettings settings, BDASAccessors accessorObj)
         {
             bool isXcpMasterEcuDefined = IsXcpMasterEcuDefined(lbusCfgData);
-            IDictionary<string, IList<IObjectBase>> busCfgECU_BusCfgPorts = new Dictionary<string, IList<IObjectBase>>();
+            IDictionary<string, IList<IObjectBase>> portsByEcu = new Dictionary<string, IList<IObjectBase>>();
             foreach (IObjectBase taskObjBase in lbusCfgData.Entities.CommunicationTask.TopNodes)
             {
                 // In ports are added before out ports, so each ECU's port list keeps that order.
-                InsertECUPortsUnderTaskConnectedWithPortsOfTypeIntoDictionary(busCfgECU_BusCfgPorts, taskObjBase, false, isXcpMasterEcuDefined, this.accessorObj);
-                InsertECUPortsUnderTaskConnectedWithPortsOfTypeIntoDictionary(busCfgECU_BusCfgPorts, taskObjBase, true, isXcpMasterEcuDefined, this.accessorObj);
+                InsertECUPortsUnderTaskConnectedWithPortsOfTypeIntoDictionary(portsByEcu, taskObjBase, false, isXcpMasterEcuDefined, this.accessorObj);
+                InsertECUPortsUnderTaskConnectedWithPortsOfTypeIntoDictionary(portsByEcu, taskObjBase, true, isXcpMasterEcuDefined, this.accessorObj);
             }
 
             List<IWritable> ecuList = new List<IWritable>();
 
 
-            foreach (IList<IObjectBase> bcfgPorts in busCfgECU_BusCfgPorts.Values)
+            foreach (IList<IObjectBase> bcfgPorts in portsByEcu.Values)
             {
                 IObjectBase kmatECU = this.accessorObj.BusCfgAbstractPortIfc.Relations.ECURef.Children(bcfgPorts.First()).First();
                 ecuList.Add(new ECUStruct(lbusCfgData, lkMatrixData, kmatECU, bcfgPorts, Frames, Signals, settings, this.accessorObj));
@@ -556,13 +556,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
         private static void InsertSignalsUnderTaskConnectedWithPortsOfTypeIntoList(List<IWritable> SignalList,
                                                                         IObjectBase Task,
-                                                                        bool isInPOrtType,
+                                                                        bool isInPortType,
                                                                         SLDataGeneratorSettings settings, 
                                                                         bool isXcpMasterEcuDefined,
                                                                         BDASAccessors accessorObj)
         {
             IEnumerable<IObjectBase> portsList;
-            if (isInPOrtType)
+            if (isInPortType)
             {
                 portsList = accessorObj.BusCfgCommunicationTaskIfc.Relations.IsParentOfBusCfgInPort.Children(Task);
             }
@@ -600,10 +600,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// </summary>
         private static bool IsOnlyXcpSignalInstance(IObjectBase configSigInst, BDASAccessors accessorObj)
         {
-            IObjectBase signa = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(configSigInst).First();
-            foreach (IObjectBase signaInst in accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(signa))
+            IObjectBase configSignal = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgSignal.Children(configSigInst).First();
+            foreach (IObjectBase configSignalInstance in accessorObj.BusCfgSignalIfc.Relations.IsParentOfBusCfgSignalInstance.Children(configSignal))
             {
-                IObjectBase frame = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(signaInst).First();
+                IObjectBase frame = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgFrame.Children(configSignalInstance).First();
                 if (IsXcpFrame(frame, accessorObj) == false)
                 {
                     return false;

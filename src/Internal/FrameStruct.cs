@@ -771,7 +771,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 IObjectBase timing = m_accessorObj.KMatrixFrameIfc.Relations.IsParentOfKMatrixAbsolutelyScheduledTiming.Children(m_ECUFrame).First();
                 if(m_accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing)!= null)
                 {
-                    int updateBitPosition = m_accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing).Value;
+                    int updateBitPosition = Convert.ToInt32(m_accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing).Value);
                     return updateBitPosition != -1;
                 }
 

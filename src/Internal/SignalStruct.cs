@@ -144,13 +144,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
                 foreach (IObjectBase configSigInstance in configSigInstances)
                 {
-                    IEnumerable<IObjectBase> canOutPorts = relAccessor.Children(configSigInstance);
-                    foreach (IObjectBase canOutPort in canOutPorts)
+                    IEnumerable<IObjectBase> ports = relAccessor.Children(configSigInstance);
+                    foreach (IObjectBase port in ports)
                     {
                         // The first port found on the same ECU decides. Later matches are never
                         // looked at.
-                        if (accessorObj.BusCfgAbstractPortIfc.Relations.ECURef.Children(canOutPort).First() == ecuPort)
-                            return accessorObj.BusCfgAbstractPortIfc.Data.SLBlockGeneration.GetValue(canOutPort).Value;
+                        if (accessorObj.BusCfgAbstractPortIfc.Relations.ECURef.Children(port).First() == ecuPort)
+                            return accessorObj.BusCfgAbstractPortIfc.Data.SLBlockGeneration.GetValue(port).Value;
                     }
                 }
                 return true;
@@ -315,19 +315,18 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             StringBuilder strB = new StringBuilder();
 
-            Object value = param64Bit;
             // Only an actual Int64 or UInt64 boxed value is split into bytes. A 64-bit data type
             // whose default arrives as another type is written as plain text instead.
-            if (value.GetType() == typeof(Int64) || value.GetType() == typeof(UInt64))
+            if (param64Bit.GetType() == typeof(Int64) || param64Bit.GetType() == typeof(UInt64))
             {
-                bool isInt64 = value.GetType() == typeof(Int64);
+                bool isInt64 = param64Bit.GetType() == typeof(Int64);
                 strB.Append("[");
 
                 byte[] bytes;
                 if (isInt64)
-                    bytes = System.BitConverter.GetBytes(Convert.ToInt64(value));
+                    bytes = System.BitConverter.GetBytes(Convert.ToInt64(param64Bit));
                 else
-                    bytes = System.BitConverter.GetBytes(Convert.ToUInt64(value));
+                    bytes = System.BitConverter.GetBytes(Convert.ToUInt64(param64Bit));
 
                 int i = 0;
                 foreach (byte b in bytes)
