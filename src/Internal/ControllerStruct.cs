@@ -72,8 +72,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         bool isMonoChannel = channels.Count() == 1;
         foreach (IObjectBase channel in channels)
         {
-          char fRChannelName = m_accessorObj.BusCfgChannelIfc.Data.FlexRayChannelName.GetValue(channel).Value;
-          if ('A' == fRChannelName)
+          char channelName = m_accessorObj.BusCfgChannelIfc.Data.FlexRayChannelName.GetValue(channel).Value;
+          if ('A' == channelName)
           {
             termEnable[0] = terminationMode;
           }
@@ -86,8 +86,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
           // yields {2, 2}, not {2, -1}.
           if (isMonoChannel && m_isMultiChannelProject)
           {
-            int channelNumber = ('A' == fRChannelName) ? 1 : 0;
-            termEnable[channelNumber] = terminationMode;
+            int otherChannelIndex = ('A' == channelName) ? 1 : 0;
+            termEnable[otherChannelIndex] = terminationMode;
           }
         }
         return termEnable;

@@ -26,9 +26,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
         private List<int> rxFramesAlgorithmChA;
 
-        private List<int> txCRCInitialValuesChA;
+        private List<int> txCRCCalculationEnableChA;
 
-        private List<int> rxCRCInitialValuesChA;
+        private List<int> rxCRCCalculationEnableChA;
 
         private List<int> txFramesChB;
 
@@ -38,9 +38,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
         private List<int> rxFramesAlgorithmChB;
 
-        private List<int> txCRCInitialValuesChB;
+        private List<int> txCRCCalculationEnableChB;
 
-        private List<int> rxCRCInitialValuesChB;
+        private List<int> rxCRCCalculationEnableChB;
 
         private IKMatrixData kMatrixData;
 
@@ -61,8 +61,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             this.accessorObj = accessorObj;
             // Must run after accessorObj and frameList are assigned, because index lookup and task
             // checks depend on them.
-            this.CreateFrameIndexLists(lbusCfgData, out this.txFramesChA, out this.rxFramesChA, out this.txCRCInitialValuesChA, out this.rxCRCInitialValuesChA, out this.txFramesAlgorithmChA, out this.rxFramesAlgorithmChA, out this.txFramesChB, out this.rxFramesChB, out this.txCRCInitialValuesChB, out this.rxCRCInitialValuesChB, out this.txFramesAlgorithmChB, out this.rxFramesAlgorithmChB);
-            this.SendWaningsIfNecessary(settings, sendMessage);
+            this.CreateFrameIndexLists(lbusCfgData, out this.txFramesChA, out this.rxFramesChA, out this.txCRCCalculationEnableChA, out this.rxCRCCalculationEnableChA, out this.txFramesAlgorithmChA, out this.rxFramesAlgorithmChA, out this.txFramesChB, out this.rxFramesChB, out this.txCRCCalculationEnableChB, out this.rxCRCCalculationEnableChB, out this.txFramesAlgorithmChB, out this.rxFramesAlgorithmChB);
+            this.SendWarningsIfNecessary(settings, sendMessage);
         }
 
         public IList<IAttributeRow> GetAttributeRows()
@@ -72,16 +72,16 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             // all come from the same sorted dictionary.
             attrList.Add(AttributeRowFactory.CreateAttributeRow("tx", this.txFramesChA.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("txIndex", this.txFramesAlgorithmChA.ToArray(), RowType.Array));
-            attrList.Add(AttributeRowFactory.CreateAttributeRow("txCRCCalculationEnable", this.txCRCInitialValuesChA.ToArray(), RowType.Array));
+            attrList.Add(AttributeRowFactory.CreateAttributeRow("txCRCCalculationEnable", this.txCRCCalculationEnableChA.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("rx", this.rxFramesChA.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("rxIndex", this.rxFramesAlgorithmChA.ToArray(), RowType.Array));
-            attrList.Add(AttributeRowFactory.CreateAttributeRow("rxCRCCalculationEnable", this.rxCRCInitialValuesChA.ToArray(), RowType.Array));
+            attrList.Add(AttributeRowFactory.CreateAttributeRow("rxCRCCalculationEnable", this.rxCRCCalculationEnableChA.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("txChB", this.txFramesChB.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("txIndexChB", this.txFramesAlgorithmChB.ToArray(), RowType.Array));
-            attrList.Add(AttributeRowFactory.CreateAttributeRow("txCRCCalculationEnableChB", this.txCRCInitialValuesChB.ToArray(), RowType.Array));
+            attrList.Add(AttributeRowFactory.CreateAttributeRow("txCRCCalculationEnableChB", this.txCRCCalculationEnableChB.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("rxChB", this.rxFramesChB.ToArray(), RowType.Array));
             attrList.Add(AttributeRowFactory.CreateAttributeRow("rxIndexChB", this.rxFramesAlgorithmChB.ToArray(), RowType.Array));
-            attrList.Add(AttributeRowFactory.CreateAttributeRow("rxCRCCalculationEnableChB", this.rxCRCInitialValuesChB.ToArray(), RowType.Array));
+            attrList.Add(AttributeRowFactory.CreateAttributeRow("rxCRCCalculationEnableChB", this.rxCRCCalculationEnableChB.ToArray(), RowType.Array));
             // typeList and indexList come from the same dictionary's Values and Keys, which
             // enumerate in matching order, so entry i in each describes the same algorithm.
             attrList.Add(AttributeRowFactory.CreateAttributeRow("typeList", ConvertToArray(this.settings.CrcAlgorithms.Values), RowType.Array));
@@ -93,69 +93,66 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             return attrList;
         }
 
-        private void CreateFrameIndexLists(IBusCfgData lbusCfgData, out List<int> txFramesChA, out List<int> rxFramesChA, out List<int> txCRCInitialValuesChA, out List<int> rxCRCInitialValuesChA, out List<int> txFramesAlgorithmChA, out List<int> rxFramesAlgorithmChA, out List<int> txFramesChB, out List<int> rxFramesChB, out List<int> txCRCInitialValuesChB, out List<int> rxCRCInitialValuesChB, out List<int> txFramesAlgorithmChB, out List<int> rxFramesAlgorithmChB)
+        private void CreateFrameIndexLists(IBusCfgData lbusCfgData, out List<int> txFramesChA, out List<int> rxFramesChA, out List<int> txCRCCalculationEnableChA, out List<int> rxCRCCalculationEnableChA, out List<int> txFramesAlgorithmChA, out List<int> rxFramesAlgorithmChA, out List<int> txFramesChB, out List<int> rxFramesChB, out List<int> txCRCCalculationEnableChB, out List<int> rxCRCCalculationEnableChB, out List<int> txFramesAlgorithmChB, out List<int> rxFramesAlgorithmChB)
         {
             // SortedDictionary keeps frame indices ascending, which fixes the output order; a
             // duplicate index makes Add throw.
-            SortedDictionary<int, int[]> dictionaryFrameIndexToCrcDataChA = new SortedDictionary<int, int[]>();
-            SortedDictionary<int, int[]> dictionaryFrameIndexToCrcDataChB = new SortedDictionary<int, int[]>();
-            SortedDictionary<int, int[]> dictionaryFrameIndexToCrcDataFrListIndexOnlyChA = new SortedDictionary<int, int[]>();
-            SortedDictionary<int, int[]> dictionaryFrameIndexToCrcDataFrListIndexOnlyChB = new SortedDictionary<int, int[]>();
+            SortedDictionary<int, int[]> txCrcDataByFrameIndexChA = new SortedDictionary<int, int[]>();
+            SortedDictionary<int, int[]> txCrcDataByFrameIndexChB = new SortedDictionary<int, int[]>();
+            SortedDictionary<int, int[]> rxCrcDataByFrameIndexChA = new SortedDictionary<int, int[]>();
+            SortedDictionary<int, int[]> rxCrcDataByFrameIndexChB = new SortedDictionary<int, int[]>();
             // A null TopNodes yields no entries instead of failing.
             foreach (TorneTec.Hbc.Data.IObjectBase frame in GetNotNullList(lbusCfgData.Entities.Frame.TopNodes))
             {
                 int? crcAlgoId = this.accessorObj.BusCfgFrameIfc.Data.TXCRCAlgorithmId.GetValue(frame);
                 if ((crcAlgoId != null) && IsConnectedWithTask(frame, true))
                 {
-                    // The value stored as the "initial value" is read from the algorithm id, so
-                    // position 0 and position 1 of the pair both start from frame data the same
-                    // way the names suggest; check before relying on the names.
-                    int crcInitialValue = this.accessorObj.BusCfgFrameIfc.Data.TXCRCAlgorithmId.GetValue(frame).Value;
+                    int crcAlgorithmId = this.accessorObj.BusCfgFrameIfc.Data.TXCRCAlgorithmId.GetValue(frame).Value;
                     int crcCalculationEnable = Convert.ToInt32(this.accessorObj.BusCfgFrameIfc.Data.TXCRCCalculationEnabled.GetValue(frame) ?? false);
                     // Any channel name other than "A" goes into the channel B table.
                     if (CommonDMChecker.GetFlexRayChannelNameOf(frame) == "A")
                     {
                         // A frame not found in frameList gets index 0 (IndexOf returns -1, plus
                         // 1), so two such frames on one channel would collide here.
-                        dictionaryFrameIndexToCrcDataChA.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { crcInitialValue, crcCalculationEnable });
+                        txCrcDataByFrameIndexChA.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { crcAlgorithmId, crcCalculationEnable });
                     }
                     else
                     {
-                        dictionaryFrameIndexToCrcDataChB.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { crcInitialValue, crcCalculationEnable });
+                        txCrcDataByFrameIndexChB.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { crcAlgorithmId, crcCalculationEnable });
                     }
                 }
 
                 int? rxCrcAlgoId = this.accessorObj.BusCfgFrameIfc.Data.RXCRCAlgorithmId.GetValue(frame);
                 if ((rxCrcAlgoId != null) && IsConnectedWithTask(frame, false))
                 {
-                    int rxCrcInitialValue = this.accessorObj.BusCfgFrameIfc.Data.RXCRCAlgorithmId.GetValue(frame).Value;
+                    int rxCrcAlgorithmId = this.accessorObj.BusCfgFrameIfc.Data.RXCRCAlgorithmId.GetValue(frame).Value;
                     int rxCrcCalculationEnable =
                         Convert.ToInt32(this.accessorObj.BusCfgFrameIfc.Data.RXCRCCalculationEnabled.GetValue(frame) ?? false);
                     if (CommonDMChecker.GetFlexRayChannelNameOf(frame) == "A")
                     {
-                        dictionaryFrameIndexToCrcDataFrListIndexOnlyChA.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { rxCrcInitialValue, rxCrcCalculationEnable });
+                        rxCrcDataByFrameIndexChA.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { rxCrcAlgorithmId, rxCrcCalculationEnable });
                     }
                     else
                     {
-                        dictionaryFrameIndexToCrcDataFrListIndexOnlyChB.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { rxCrcInitialValue, rxCrcCalculationEnable });
+                        rxCrcDataByFrameIndexChB.Add(GetFrameListIndex(lbusCfgData, kMatrixData, frame), new int[2] { rxCrcAlgorithmId, rxCrcCalculationEnable });
                     }
                 }
             }
 
             // Keys and Values of one SortedDictionary enumerate in the same order, which keeps the
             // derived lists aligned.
-            txFramesChA = new List<int>(dictionaryFrameIndexToCrcDataChA.Keys);
-            txFramesChB = new List<int>(dictionaryFrameIndexToCrcDataChB.Keys);
-            rxFramesChA = new List<int>(dictionaryFrameIndexToCrcDataFrListIndexOnlyChA.Keys);
-            rxFramesChB = new List<int>(dictionaryFrameIndexToCrcDataFrListIndexOnlyChB.Keys);
-            txFramesAlgorithmChA = new List<int>(GetIntAtPosition(0, dictionaryFrameIndexToCrcDataChA.Values));
-            txFramesAlgorithmChB = new List<int>(GetIntAtPosition(0, dictionaryFrameIndexToCrcDataChB.Values));
-            rxFramesAlgorithmChA = new List<int>(GetIntAtPosition(0, dictionaryFrameIndexToCrcDataFrListIndexOnlyChA.Values));
-            rxFramesAlgorithmChB = new List<int>(GetIntAtPosition(0, dictionaryFrameIndexToCrcDataFrListIndexOnlyChB.Values));
-            txCRCInitialValuesChA = new List<int>(GetIntAtPosition(1, dictionaryFrameIndexToCrcDataChA.Values));
-            txCRCInitialValuesChB = new List<int>(GetIntAtPosition(1, dictionaryFrameIndexToCrcDataChB.Values));
-            rxCRCInitialValuesChA = new List<int>(GetIntAtPosition(1, dictionaryFrameIndexToCrcDataFrListIndexOnlyChA.Values));
-            rxCRCInitialValuesChB = new List<int>(GetIntAtPosition(1, dictionaryFrameIndexToCrcDataFrListIndexOnlyChB.Values));
+            txFramesChA = new List<int>(txCrcDataByFrameIndexChA.Keys);
+            txFramesChB = new List<int>(txCrcDataByFrameIndexChB.Keys);
+            rxFramesChA = new List<int>(rxCrcDataByFrameIndexChA.Keys);
+            rxFramesChB = new List<int>(rxCrcDataByFrameIndexChB.Keys);
+            txFramesAlgorithmChA = new List<int>(GetIntAtPosition(0, txCrcDataByFrameIndexChA.Values));
+            txFramesAlgorithmChB = new List<int>(GetIntAtPosition(0, txCrcDataByFrameIndexChB.Values));
+            rxFramesAlgorithmChA = new List<int>(GetIntAtPosition(0, rxCrcDataByFrameIndexChA.Values));
+            rxFramesAlgorithmChB = new List<int>(GetIntAtPosition(0, rxCrcDataByFrameIndexChB.Values));
+            txCRCCalculationEnableChA = new List<int>(GetIntAtPosition(1, txCrcDataByFrameIndexChA.Values));
+            txCRCCalculationEnableChB = new List<int>(GetIntAtPosition(1, txCrcDataByFrameIndexChB.Values));
+            rxCRCCalculationEnableChA = new List<int>(GetIntAtPosition(1, rxCrcDataByFrameIndexChA.Values));
+            rxCRCCalculationEnableChB = new List<int>(GetIntAtPosition(1, rxCrcDataByFrameIndexChB.Values));
         }
 
         /// <summary>
@@ -173,17 +170,17 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// </summary>
         private bool IsConnectedWithTask(TorneTec.Hbc.Data.IObjectBase hilFrame, bool isSended)
         {
-            IEnumerable<TorneTec.Hbc.Data.IObjectBase> isConnectedPorts;
+            IEnumerable<TorneTec.Hbc.Data.IObjectBase> ports;
             if (isSended)
             {
-                isConnectedPorts = this.accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgOutPort.Children(hilFrame);
+                ports = this.accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgOutPort.Children(hilFrame);
             }
             else
             {
-                isConnectedPorts = this.accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgInPort.Children(hilFrame);
+                ports = this.accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgInPort.Children(hilFrame);
             }
 
-            foreach (TorneTec.Hbc.Data.IObjectBase port in GetNotNullList(isConnectedPorts))
+            foreach (TorneTec.Hbc.Data.IObjectBase port in GetNotNullList(ports))
             {
                 if (GetNotNullList(this.accessorObj.BusCfgAbstractPortIfc.Relations.IsChildOfBusCfgCommunicationTask.Children(port)).Count() > 0)
                 {
@@ -215,7 +212,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// Warnings are only raised when checksum algorithms are configured; without them, missing
         /// paths are ignored.
         /// </summary>
-        private void SendWaningsIfNecessary(SLDataGeneratorSettings genSettings, SendMessage sendMessage)
+        private void SendWarningsIfNecessary(SLDataGeneratorSettings genSettings, SendMessage sendMessage)
         {
             if (genSettings.CrcAlgorithms.Count > 0)
             {

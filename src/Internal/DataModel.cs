@@ -70,10 +70,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             // stays null.
             if((connectedCommTasks != null) && connectedCommTasks.Count() > 0)
             {
-                IEnumerable<IObjectBase> appTask = accessorObj.BusCfgCommunicationTaskIfc.Relations.IsChildOfBusCfgApplicationTask.Children(connectedCommTasks.First());
-                if((appTask != null) && appTask.Count() > 0)
+                IEnumerable<IObjectBase> appTasks = accessorObj.BusCfgCommunicationTaskIfc.Relations.IsChildOfBusCfgApplicationTask.Children(connectedCommTasks.First());
+                if((appTasks != null) && appTasks.Count() > 0)
                 {
-                    this.connectedApplicationTask = appTask.First();
+                    this.connectedApplicationTask = appTasks.First();
                 }
             }
         }
@@ -121,18 +121,18 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         public bool Equals(FramePortPair other)
         {
             //Check if connectedApplication task are the same
-            bool case1 = false;
+            bool sameApplicationTask = false;
             // Ids are compared only when both pairs have a task; if either is missing, the pairs
             // match only when both are null.
             if (other.connectedApplicationTask != null && connectedApplicationTask != null)
             {
-                string other1 = accessorObj.BusCfgApplicationTaskIfc.Data.Id.GetValue(other.connectedApplicationTask);
-                string other2 = accessorObj.BusCfgApplicationTaskIfc.Data.Id.GetValue(connectedApplicationTask);
-                case1 = other1.Equals(other2);
+                string otherTaskId = accessorObj.BusCfgApplicationTaskIfc.Data.Id.GetValue(other.connectedApplicationTask);
+                string taskId = accessorObj.BusCfgApplicationTaskIfc.Data.Id.GetValue(connectedApplicationTask);
+                sameApplicationTask = otherTaskId.Equals(taskId);
             }
             else
             {
-                case1 = other.connectedApplicationTask == connectedApplicationTask;
+                sameApplicationTask = other.connectedApplicationTask == connectedApplicationTask;
             }
             // Frames are compared by id rather than by reference, so two pairs built from
             // different objects for the same frame still count as equal. The accessors of this
@@ -141,7 +141,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             string frameID = accessorObj.BusCfgFrameIfc.Data.Id.GetValue(frame);
             // All four parts must match. Since GetHashCode is not overridden to match this, hashed
             // collections should not rely on this equality.
-            return (otherFrameID.Equals(frameID) && other.isMonitored == isMonitored && other.isSended == isSended && case1);
+            return (otherFrameID.Equals(frameID) && other.isMonitored == isMonitored && other.isSended == isSended && sameApplicationTask);
         }
     }
 	

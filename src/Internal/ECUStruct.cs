@@ -50,10 +50,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
          // application task is returned. Null means the port is not tied to any task.
          if (tasks != null && tasks.Count() > 0)
          {
-            IEnumerable<IObjectBase> ecuTask =  accessorObj.BusCfgCommunicationTaskIfc.Relations.IsChildOfBusCfgApplicationTask.Children(tasks.First());
-            if (ecuTask != null && ecuTask.Count() > 0)
+            IEnumerable<IObjectBase> applicationTasks =  accessorObj.BusCfgCommunicationTaskIfc.Relations.IsChildOfBusCfgApplicationTask.Children(tasks.First());
+            if (applicationTasks != null && applicationTasks.Count() > 0)
             {
-               return ecuTask.First();
+               return applicationTasks.First();
             }
          }
          return null;
@@ -71,7 +71,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
          IList<FramePortPair> dynamicFramePortlist = new List<FramePortPair>();
          IList<FramePortPair> nmFramePortlist = new List<FramePortPair>();
          IList<FramePortPair> ecuTaskPort = new List<FramePortPair>();
-         IList<IObjectBase> monitorPort = new List<IObjectBase>();
+         IList<IObjectBase> monitorFrames = new List<IObjectBase>();
          // A port goes to exactly one group. If it has an application task, it goes to the task
          // group; otherwise a monitored port goes to the monitor group, and any other port is
          // split into static, dynamic or NM.
@@ -88,7 +88,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                bool isMonitorPort = (bool)accessorObj.BusCfgAbstractPortIfc.Data.IsMonitored.GetValue(port);
                if (isMonitorPort)
                {
-                  InsertFramesInMonitorList(monitorPort, port, accessorObj);
+                  InsertFramesInMonitorList(monitorFrames, port, accessorObj);
                }
                else
                {
@@ -97,7 +97,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             }
          }
 
-         MonitorStruct monitorStruct = new MonitorStruct(busCfgData, kMatrixData, ecu, monitorPort, frameList, signalList, settings, accessorObj);
+         MonitorStruct monitorStruct = new MonitorStruct(busCfgData, kMatrixData, ecu, monitorFrames, frameList, signalList, settings, accessorObj);
          TxRxGroupStruct staticStruct = new TxRxGroupStruct(busCfgData, kMatrixData, ecu, staticFramePortlist, frameList, signalList, settings, accessorObj);
          TxRxGroupStruct dynamicStruct = new TxRxGroupStruct(busCfgData, kMatrixData, ecu, dynamicFramePortlist, frameList, signalList, settings, accessorObj);
          TxRxGroupStruct nmStruct = new TxRxGroupStruct(busCfgData, kMatrixData, ecu, nmFramePortlist, frameList, signalList, settings, accessorObj);
@@ -122,19 +122,19 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                                                                   IKMatrixData kMatrixData,
                                                                   BDASAccessors accessorObj)
       {
-         IObjectBase configFrame;
+         IObjectBase ecuFrame;
          EFrameContentType frameType;
          FramePortPair pair;
-         IObjectBase kMatrixFrame;
+         IObjectBase lpdu;
          bool isDynamicLPDU;
          // Contains on FramePortPair drops a duplicate pair when the same frame is seen again
          // through the same port. Whether that works depends on how FramePortPair compares.
          foreach (IObjectBase frame in accessorObj.BusCfgAbstractPortIfc.Relations.IsParentOfBusCfgFrame.Children(Port))
          {
-            configFrame = accessorObj.BusCfgFrameIfc.Relations.ECUFrameRef.Children(frame).First();
+            ecuFrame = accessorObj.BusCfgFrameIfc.Relations.ECUFrameRef.Children(frame).First();
             // The content type is read from the frame reference. Only non-NM frames look up their
             // LPDU to choose between the dynamic and static lists.
-            frameType = (EFrameContentType)accessorObj.KMatrixFrameIfc.Data.FrameContentType.GetValue(configFrame);
+            frameType = (EFrameContentType)accessorObj.KMatrixFrameIfc.Data.FrameContentType.GetValue(ecuFrame);
             pair = new FramePortPair(frame, Port, accessorObj);
             if (frameType == EFrameContentType.NM)
             {
@@ -146,8 +146,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             else
             {
                // First() throws if a non-NM frame has no parent LPDU.
-               kMatrixFrame = accessorObj.KMatrixFrameIfc.Relations.IsChildOfKMatrixLPDU.Children(configFrame).First();
-               isDynamicLPDU = (bool)accessorObj.KMatrixLPDUIfc.Data.IsDynamicFlexRayFrame.GetValue(kMatrixFrame);
+               lpdu = accessorObj.KMatrixFrameIfc.Relations.IsChildOfKMatrixLPDU.Children(ecuFrame).First();
+               isDynamicLPDU = (bool)accessorObj.KMatrixLPDUIfc.Data.IsDynamicFlexRayFrame.GetValue(lpdu);
 
                if (isDynamicLPDU)
                {

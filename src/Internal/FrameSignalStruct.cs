@@ -99,30 +99,30 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
             foreach (IObjectBase item in accessorObj.BusCfgFrameIfc.Relations.IsParentOfBusCfgSignalInstance.Children(ConfigFrame))
             {
-                IEnumerable<IObjectBase> portListForELements = null;
+                IEnumerable<IObjectBase> portList = null;
 
                 if (Receiving)
                 {
-                    portListForELements = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgInPort.Children(item);
+                    portList = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgInPort.Children(item);
                 }
                 else
                 {
-                    portListForELements = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgOutPort.Children(item);
+                    portList = accessorObj.BusCfgSignalInstanceIfc.Relations.IsChildOfBusCfgOutPort.Children(item);
                 }
 
-                if (portListForELements != null)
+                if (portList != null)
                 {
-                    foreach (IObjectBase inPort in portListForELements)
+                    foreach (IObjectBase port in portList)
                     {
-                        if (IsApplicationTaskPortConnectionCorrect(ApplTask, inPort, p_accessorObj))
+                        if (IsApplicationTaskPortConnectionCorrect(ApplTask, port, p_accessorObj))
                         {
-                            if (accessorObj.BusCfgAbstractPortIfc.Data.IsMonitored.GetValue(inPort).Value == monitoring)
+                            if (accessorObj.BusCfgAbstractPortIfc.Data.IsMonitored.GetValue(port).Value == monitoring)
                             {
                                 // Only the first ECU referenced by the port is compared; a port
                                 // with no ECU reference makes First() throw.
-                                if (accessorObj.BusCfgAbstractPortIfc.Relations.ECURef.Children(inPort).First() == ECU)
+                                if (accessorObj.BusCfgAbstractPortIfc.Relations.ECURef.Children(port).First() == ECU)
                                 {
-                                    SignalStruct signalStruct = new SignalStruct(item, inPort, settings, accessorObj);
+                                    SignalStruct signalStruct = new SignalStruct(item, port, settings, accessorObj);
                                     int signalRefCandidate = SignalList.IndexOf(signalStruct);
                                     if (signalRefCandidate > -1)
                                     {
@@ -208,13 +208,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// </summary>
         private static int GetSwitchCode(IObjectBase ConfigSigInst, BDASAccessors accessorObj)
         {
-            IObjectBase ECUSigInst = accessorObj.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(ConfigSigInst).First();
+            IObjectBase ecuSignalInstance = accessorObj.BusCfgSignalInstanceIfc.Relations.ECUSignalInstanceRef.Children(ConfigSigInst).First();
 
-            IEnumerable<IObjectBase> signalInstanceList = accessorObj.KMatrixSignalInstanceIfc.Relations.IsChildOfKMatrixSubFrame.Children(ECUSigInst);
+            IEnumerable<IObjectBase> subFrames = accessorObj.KMatrixSignalInstanceIfc.Relations.IsChildOfKMatrixSubFrame.Children(ecuSignalInstance);
 
-            if (signalInstanceList != null && signalInstanceList.Count() > 0)
+            if (subFrames != null && subFrames.Count() > 0)
             {
-                int? switchCode = accessorObj.KMatrixSubFrameIfc.Data.SwitchCode.GetValue(signalInstanceList.First());
+                int? switchCode = accessorObj.KMatrixSubFrameIfc.Data.SwitchCode.GetValue(subFrames.First());
                 if (switchCode == null)
                     return -99;
                 return (int)switchCode;
@@ -301,17 +301,17 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         /// </summary>
         private static bool IsFrameWithDirectionInConfiguration(bool Receiving, IObjectBase ConfigFrame, BDASAccessors accessorObj)
         {
-            IEnumerable<IObjectBase> node = null;
+            IEnumerable<IObjectBase> ports = null;
             if (Receiving)
             {
-                node = accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgInPort.Children(ConfigFrame);
+                ports = accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgInPort.Children(ConfigFrame);
             }
             else
             {
-                node = accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgOutPort.Children(ConfigFrame);
+                ports = accessorObj.BusCfgFrameIfc.Relations.IsChildOfBusCfgOutPort.Children(ConfigFrame);
             }
-            if (node != null &&
-                node.Count() > 0)
+            if (ports != null &&
+                ports.Count() > 0)
             {
                 return true;
             }

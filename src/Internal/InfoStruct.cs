@@ -53,82 +53,82 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
         public IList<IAttributeRow> GetAttributeRows()
         {
-            IList<IAttributeRow> lrows = new List<IAttributeRow>();
+            IList<IAttributeRow> rows = new List<IAttributeRow>();
 
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("configGUID", m_GeneratorSettings.LibraryGUID, RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("configName", m_GeneratorSettings.LibraryName, RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("projectName", m_GeneratorSettings.ProjectName, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("configGUID", m_GeneratorSettings.LibraryGUID, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("configName", m_GeneratorSettings.LibraryName, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("projectName", m_GeneratorSettings.ProjectName, RowType.String));
             // The file format version is fixed at 3.0.0 and does not come from the settings.
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("mFileVersion", new uint[] { 3, 0, 0 },   RowType.Array));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("mFileVersion", new uint[] { 3, 0, 0 },   RowType.Array));
             // The data file name is the library name with "_data" appended, so a library "Lib1"
             // gives "Lib1_data".
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("mFileName", m_GeneratorSettings.LibraryName + "_data", RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("toolName", m_GeneratorSettings.ToolName, RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("toolVersion", m_GeneratorSettings.ToolVersion, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("mFileName", m_GeneratorSettings.LibraryName + "_data", RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("toolName", m_GeneratorSettings.ToolName, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("toolVersion", m_GeneratorSettings.ToolVersion, RowType.String));
 
 
             // The generation time is local time in day-first order with a 24-hour clock, the same
             // pattern as the network file date, so each call to this method stamps a new time.
             string dateString = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss");
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("generationTime", dateString, RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("platform", Plattform,         RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("fibexDefinedChannels", m_fibexDefinedChannels, RowType.Number));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("usedChannels", m_usedChannels,                 RowType.String));
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("configID" , m_configId,                        RowType.Number));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("generationTime", dateString, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("platform", Platform,         RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("fibexDefinedChannels", m_fibexDefinedChannels, RowType.Number));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("usedChannels", m_usedChannels,                 RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("configID" , m_configId,                        RowType.Number));
 
             // The fibex rows sit between configID and userText, so userText is always the last
             // row.
-            InsertFIBEXDataInList(lrows);
+            InsertFIBEXDataInList(rows);
 
-            lrows.Add(AttributeRowFactory.CreateAttributeRow("userText", m_GeneratorSettings.UserText, RowType.String));
+            rows.Add(AttributeRowFactory.CreateAttributeRow("userText", m_GeneratorSettings.UserText, RowType.String));
             
-            return lrows;
+            return rows;
         }
 
         private void InsertFIBEXDataInList(IList<IAttributeRow> Rows)
         {
-            string m_FibexFileName = "";
-            string m_fileDate = "";
-            string m_fileVersion = "";
-            string m_shortName = "";
-            string m_longName = "";
-            string m_RevLabel = "";
-            string m_fileFormat = "";
+            string fibexFileName = "";
+            string fileDate = "";
+            string fileVersion = "";
+            string shortName = "";
+            string longName = "";
+            string revLabel = "";
+            string fileFormat = "";
 
             var ecuNetwork = m_kMatrixData.Entities.Root.TopNodes;
             // With no network-file node every fibex row is still written, carrying an empty
             // string, so the row set keeps the same names and order either way.
             if (ecuNetwork != null && ecuNetwork.Count() > 0)
             {
-                m_FibexFileName = Path.GetFileName(m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileName.GetValue(ecuNetwork.First()));
+                fibexFileName = Path.GetFileName(m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileName.GetValue(ecuNetwork.First()));
                 // GetValue here yields a nullable date; a network file with no time stored leaves
                 // the date empty.
-                m_fileDate      = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileTime.GetValue(ecuNetwork.First())?.ToString("dd.MM.yyyy HH:mm:ss") ?? "";
-                m_fileVersion   = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileVersion.GetValue(ecuNetwork.First());
-                m_shortName     = m_accessorObj.BusCfgShortNameAccessor.GetValue(ecuNetwork.First());
-                m_longName      = m_accessorObj.KMatrixRootIfc.Data.LongNameEn.GetValue(ecuNetwork.First());
-                m_RevLabel      = m_accessorObj.KMatrixRootIfc.Data.RevisionLabel.GetValue(ecuNetwork.First());
-                m_fileFormat    = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileFormat.GetValue(ecuNetwork.First());
+                fileDate      = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileTime.GetValue(ecuNetwork.First())?.ToString("dd.MM.yyyy HH:mm:ss") ?? "";
+                fileVersion   = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileVersion.GetValue(ecuNetwork.First());
+                shortName     = m_accessorObj.BusCfgShortNameAccessor.GetValue(ecuNetwork.First());
+                longName      = m_accessorObj.KMatrixRootIfc.Data.LongNameEn.GetValue(ecuNetwork.First());
+                revLabel      = m_accessorObj.KMatrixRootIfc.Data.RevisionLabel.GetValue(ecuNetwork.First());
+                fileFormat    = m_accessorObj.KMatrixRootIfc.Data.ECUNetworkFileFormat.GetValue(ecuNetwork.First());
             }
 
             // Unlike the network-file block above, this is not guarded: a model with no cluster
             // node makes First() throw and no rows are added.
             var cluster = m_kMatrixData.Entities.Cluster.TopNodes.First();
 
-            string m_clusterName = m_accessorObj.BusCfgShortNameAccessor.GetValue(cluster);
+            string clusterName = m_accessorObj.BusCfgShortNameAccessor.GetValue(cluster);
 
 
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexFileName",     m_FibexFileName, RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexFileDate",     m_fileDate, RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexSchemaVersion",m_fileVersion, RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexShortName",    m_shortName, RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexLongName",     m_longName, RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexRevLabel",     m_RevLabel, RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexClusterName",  m_clusterName,RowType.String));
-            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexFileFormat",   m_fileFormat, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexFileName",     fibexFileName, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexFileDate",     fileDate, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexSchemaVersion",fileVersion, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexShortName",    shortName, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexLongName",     longName, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexRevLabel",     revLabel, RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexClusterName",  clusterName,RowType.String));
+            Rows.Add(AttributeRowFactory.CreateAttributeRow("fibexFileFormat",   fileFormat, RowType.String));
         }
 
-        private string Plattform
+        private string Platform
         {
             get
             {

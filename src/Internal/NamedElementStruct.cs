@@ -36,10 +36,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
         public int CompareTo(object obj)
         {
-            NamedElementStruct controller = obj as NamedElementStruct;
-            if (controller != null)
+            NamedElementStruct other = obj as NamedElementStruct;
+            if (other != null)
             {
-                return this.CompareTo(controller);
+                return this.CompareTo(other);
             }
 
             // Any non-NamedElementStruct, null included, sorts after this one.

@@ -84,10 +84,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
     private static IObjectBase GetGroundStateTask(IBusCfgData lbusCfgData)
     {
-      IEnumerable<IObjectBase> clusterList = lbusCfgData.Entities.GroundStateTask.TopNodes;
-      if (clusterList != null && clusterList.Count() > 0)
+      IEnumerable<IObjectBase> groundStateTasks = lbusCfgData.Entities.GroundStateTask.TopNodes;
+      if (groundStateTasks != null && groundStateTasks.Count() > 0)
       {
-        return clusterList.First();
+        return groundStateTasks.First();
       }
       return null;
     }

@@ -31,7 +31,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
             // Holds second-channel HIL frames, so a common-buffer frame that also comes up for its
             // second channel is skipped and not listed twice.
-            IList<FrameOnECUBDAS> singlechannelbuffer = new List<FrameOnECUBDAS>();
+            IList<FrameOnHILBDAS> secondChannelFrames = new List<FrameOnHILBDAS>();
 
             foreach (var FP in ConfigFrames)
             {
@@ -48,12 +48,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                     // frames are always inserted.
                     if (CommonDMChecker.GetCommonBufferModeFrom(FP.Frame) && FP.IsSended)
                     {
-                        if (!singlechannelbuffer.Contains(FP.Frame))
+                        if (!secondChannelFrames.Contains(FP.Frame))
                         {
                             // First() throws if a common-buffer frame has no related frame on the
                             // second channel.
                             FrameOnHILBDAS hilFrame = accessorObj.BusCfgFrameIfc.Relations.RelatedHILFrameOnTheSecondChannel.Children(FP.Frame).First();
-                            singlechannelbuffer.Add(hilFrame);
+                            secondChannelFrames.Add(hilFrame);
                         }
                         else
                         {
@@ -101,21 +101,21 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         }
 
         private static void InsertInList(FramePortPair FPPair, IObjectBase ApplicationTask,
-            IDictionary<string, IList<FramePortPair>> List,
-            BDASAccessors accssorObj)
+            IDictionary<string, IList<FramePortPair>> groups,
+            BDASAccessors accessorObj)
         {
             IList<FramePortPair> values;
             // Frames are grouped by the task's short name, so two tasks with the same short name
             // end up merged in one group.
-            string val = accssorObj.BusCfgShortNameAccessor.GetValue(ApplicationTask);
-            if (!List.ContainsKey(val))
+            string taskName = accessorObj.BusCfgShortNameAccessor.GetValue(ApplicationTask);
+            if (!groups.ContainsKey(taskName))
             {
                 values = new List<FramePortPair>();
-                List.Add(val, values);
+                groups.Add(taskName, values);
             }
             else
             {
-                values = List[val];
+                values = groups[taskName];
             }
 
             // The same frame-port pair is added only once per task.

@@ -291,7 +291,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
         {
             // The entry or exit communication task is found by its short name, "EntryCode" or
             // "ExitCode".
-            string taskStrg = (eComTaskType.Equals(EComTaskType.Entry) == true ? "EntryCode" : "ExitCode");
+            string comTaskName = (eComTaskType.Equals(EComTaskType.Entry) ? "EntryCode" : "ExitCode");
             IObjectBase theTask = null;
             // A null task, or one that is not an application task, yields null, so
             // GetApplicationCFunction then returns an empty string.
@@ -299,11 +299,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             {
                 if (accessorObj.BusCfgDataIfc.Entities.ApplicationTask.CanHandleEntity(applTask))
                 {
-                    IEnumerable<IObjectBase> comtasklist = accessorObj.BusCfgApplicationTaskIfc.Relations.IsParentOfBusCfgCommunicationTask.Children(applTask);
-                    foreach (IObjectBase comTask in comtasklist)
+                    IEnumerable<IObjectBase> comTaskList = accessorObj.BusCfgApplicationTaskIfc.Relations.IsParentOfBusCfgCommunicationTask.Children(applTask);
+                    foreach (IObjectBase comTask in comTaskList)
                     {
                         // If several children share the short name, the last one found wins.
-                        if (accessorObj.BusCfgCommunicationTaskIfc.Data.ShortName.GetValue(comTask).Equals(taskStrg))
+                        if (accessorObj.BusCfgCommunicationTaskIfc.Data.ShortName.GetValue(comTask).Equals(comTaskName))
                         {
                             theTask = comTask;
                         }

@@ -35,7 +35,6 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                                 , torneTec.FlexRayMM.MessageManager.Interfaces.SendMessage sendMessage, BDASAccessors p_accessorObj)
         {
             accessorObj = p_accessorObj; 
-            StringBuilder result = new StringBuilder();
             m_ConfigurationDataStructure = lbusCfgData;
             m_IsSync = IsSync;
             m_Tasks = new List<IWritable>();
@@ -52,7 +51,6 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
             if (IsSync)
             {
-                result.Append(accessorObj.BusCfgGroundStateTaskIfc.Data.Id.GetValue(SyncTask));
                 m_Tasks.Add(new TaskStruct(lbusCfgData, SyncTask, ETaskType.GroundStateTask, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
             }
             else
@@ -66,7 +64,6 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                         // This runs before the task is added, so the offset bound covers every
                         // task in the list.
                         SetLastOffsetBeforeSyncTask(ApplicationTask);
-                        result.Append(accessorObj.BusCfgApplicationTaskIfc.Data.Id.GetValue(iApplicationTasks.First()));
                         m_Tasks.Add(new TaskStruct(lbusCfgData, ApplicationTask, ETaskType.ApplicationTask, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
                     }
                 }
@@ -74,22 +71,21 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                 IEnumerable<IObjectBase> iCommunicationTasks = accessorObj.BusCfgDataIfc.Entities.CommunicationTask.TopNodes;
                 if (iCommunicationTasks != null)
                 {
-                    foreach (IObjectBase ComuunicationTask in iCommunicationTasks)
+                    foreach (IObjectBase communicationTask in iCommunicationTasks)
                     {
                         // Communication tasks nested under an application task are skipped here,
                         // and so are tasks with no in or out port.
-                        if (!IsUnderApplicationTask(ComuunicationTask, accessorObj) && IsConnectedWithPorts(ComuunicationTask, accessorObj))
+                        if (!IsUnderApplicationTask(communicationTask, accessorObj) && IsConnectedWithPorts(communicationTask, accessorObj))
                         {
-                            SetLastOffsetBeforeSyncTask(ComuunicationTask);
+                            SetLastOffsetBeforeSyncTask(communicationTask);
 
-                            ECommunciationTaskType ctType = accessorObj.BusCfgCommunicationTaskIfc.Data.TaskType.GetValue(ComuunicationTask).Value;
+                            ECommunciationTaskType ctType = accessorObj.BusCfgCommunicationTaskIfc.Data.TaskType.GetValue(communicationTask).Value;
                             // Rx, handshake and status tasks become communication tasks, written as "static".
                             // Every other communication task type becomes a dynamic task, written as "dynamic".
                             ETaskType tType = (ctType == ECommunciationTaskType.Rx_Task || ctType == ECommunciationTaskType.Handshake_Task || ctType == ECommunciationTaskType.Status_Task)
                                                 ? ETaskType.CommunicationTask : ETaskType.DynamicTask;
 
-                            result.Append(accessorObj.BusCfgCommunicationTaskIfc.Data.Id.GetValue(iCommunicationTasks.First()));
-                            m_FTComTasks.Add(new TaskStruct(lbusCfgData, ComuunicationTask, tType, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
+                            m_FTComTasks.Add(new TaskStruct(lbusCfgData, communicationTask, tType, this, sendMessage, CommonHelper.SmartHILHardwareSelected(lbusCfgData, accessorObj), accessorObj));
                         }
                     }
                 }
@@ -109,12 +105,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
         private void SetLastOffsetBeforeSyncTaskFromOffset(IObjectBase Task)
         {
-            uint slot = accessorObj.BusCfgAbstractTaskIfc.Data.Offset.GetValue(Task).Value;
+            uint offset = accessorObj.BusCfgAbstractTaskIfc.Data.Offset.GetValue(Task).Value;
             // Only offsets strictly below the sync offset count. With a sync offset of 40 and task
             // offsets 10, 35 and 40, the result is 35.
-            if (slot > lastOffsetBeforeSyncTask && slot < syncTaskOffset)
+            if (offset > lastOffsetBeforeSyncTask && offset < syncTaskOffset)
             {
-                lastOffsetBeforeSyncTask = slot;
+                lastOffsetBeforeSyncTask = offset;
             }
         }
 
@@ -124,11 +120,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             // offset.
             if (accessorObj.BusCfgApplicationTaskIfc.CanHandleEntity(Task) && accessorObj.BusCfgApplicationTaskIfc.Data.OffsetsVector.GetValue(Task) != null)
             {
-                foreach (uint slot in accessorObj.BusCfgApplicationTaskIfc.Data.OffsetsVector.GetValue(Task))
+                foreach (uint offset in accessorObj.BusCfgApplicationTaskIfc.Data.OffsetsVector.GetValue(Task))
                 {
-                    if (slot > lastOffsetBeforeSyncTask && slot < syncTaskOffset)
+                    if (offset > lastOffsetBeforeSyncTask && offset < syncTaskOffset)
                     {
-                        lastOffsetBeforeSyncTask = slot;
+                        lastOffsetBeforeSyncTask = offset;
                     }
                 }
             }
@@ -152,8 +148,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
             if (accessorObj.BusCfgCommunicationTaskIfc.CanHandleEntity(Task))
             {
                 // Any parent application task at all counts as nested.
-                IEnumerable<IObjectBase> iApplicationTask = accessorObj.BusCfgCommunicationTaskIfc.Relations.IsChildOfBusCfgApplicationTask.Children(Task);
-                if (iApplicationTask != null && iApplicationTask.Count() > 0)
+                IEnumerable<IObjectBase> parentApplicationTasks = accessorObj.BusCfgCommunicationTaskIfc.Relations.IsChildOfBusCfgApplicationTask.Children(Task);
+                if (parentApplicationTasks != null && parentApplicationTasks.Count() > 0)
                 {
                     return true;
                 }

@@ -24,15 +24,15 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
             foreach (IObjectBase ecuHilPort in ecuHilPorts)
             {
-                List<int> frameList;
+                List<int> frameIndices;
                 // Ports the out-port accessor cannot handle are treated as receive ports.
                 if (accessorObj.BusCfgOutPortIfc.CanHandleEntity(ecuHilPort))
                 {
-                    frameList = this.txFrameIndices;
+                    frameIndices = this.txFrameIndices;
                 }
                 else
                 {
-                    frameList = this.rxFrameIndices;
+                    frameIndices = this.rxFrameIndices;
                 }
 
                 IEnumerable<IObjectBase> frames = accessorObj.BusCfgAbstractPortIfc.Relations.IsParentOfBusCfgFrame.Children(ecuHilPort);
@@ -43,20 +43,20 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
                         // First() throws if a frame has no referenced ECU frame or no scheduled
                         // timing.
                         IObjectBase ecuFrame = accessorObj.BusCfgFrameIfc.Relations.ECUFrameRef.Children(frame).First();
-                        IObjectBase kMatrixFrame = accessorObj.KMatrixFrameIfc.Relations.IsParentOfKMatrixAbsolutelyScheduledTiming.Children(ecuFrame).First();
-                        object position = accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(kMatrixFrame);
+                        IObjectBase timing = accessorObj.KMatrixFrameIfc.Relations.IsParentOfKMatrixAbsolutelyScheduledTiming.Children(ecuFrame).First();
+                        object position = accessorObj.KMatrixAbsolutelyScheduledTimingIfc.Data.PDUUpdateBitPosition.GetValue(timing);
                         if (position != null)
                         {
-                            int updatebitPosition = Convert.ToInt32(position);
+                            int updateBitPosition = Convert.ToInt32(position);
                             // A position of -1 means the frame has no update bit.
-                            if (updatebitPosition != -1)
+                            if (updateBitPosition != -1)
                             {
                                 int frameListIdx = writableFrames.IndexOf(new FrameStruct(lbusCfgData, lkMatrixData, frame, accessorObj)) + 1;
                                 // A frame reached through several ports is listed only once per
                                 // direction.
-                                if (!frameList.Contains(frameListIdx))
+                                if (!frameIndices.Contains(frameListIdx))
                                 {
-                                    frameList.Add(frameListIdx);
+                                    frameIndices.Add(frameListIdx);
                                 }
                             }
                         }

@@ -38,8 +38,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
     /// </summary>
     private uint IsECUConfiguredAsMaster()
     {
-      IObjectBase fR_CLU = accessorObj.BusCfgClusterIfc.TopNodes.First();
-      string nodeIdMasterString = accessorObj.BusCfgClusterIfc.Data.XCPMasterNodeId.GetValue(fR_CLU);
+      IObjectBase cluster = accessorObj.BusCfgClusterIfc.TopNodes.First();
+      string nodeIdMasterString = accessorObj.BusCfgClusterIfc.Data.XCPMasterNodeId.GetValue(cluster);
 
       string nodeId = accessorObj.BusCfgEcuIfc.Data.Id.GetValue(ecu);
 
@@ -100,7 +100,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
 
     private IList<IObjectBase> GetHandledXCPFrames()
     {
-      IList<IObjectBase> xcpFrameList = new List<IObjectBase>();
+      IList<IObjectBase> handledFrames = new List<IObjectBase>();
       IEnumerable<IObjectBase> ports = accessorObj.KMatrixECUIfc.Relations.IsParentOfKMatrixAbstractPort.Children(ecu);
       foreach (IObjectBase port in ports)
       {
@@ -112,12 +112,12 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
           {
             // Adds each frame only once even if it appears under several ports of the ECU; the
             // first-seen order is kept before sorting.
-            if (!xcpFrameList.Contains(frame))
-              xcpFrameList.Add(frame);
+            if (!handledFrames.Contains(frame))
+              handledFrames.Add(frame);
           }
         }
       }
-      return xcpFrameList;
+      return handledFrames;
     }
 
     #region Data
