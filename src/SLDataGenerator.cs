@@ -200,13 +200,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator
                 {
                     // Index of the last character of the left-hand name; -1 means no space or '='
                     // was found, and the whole line is then taken as the name.
-                    int lenghtOfName = line.IndexOfAny(" =".ToCharArray()) - 1;
-                    if (lenghtOfName <= -1) lenghtOfName = line.Length - 1;
+                    int lastNameCharIndex = line.IndexOfAny(" =".ToCharArray()) - 1;
+                    if (lastNameCharIndex <= -1) lastNameCharIndex = line.Length - 1;
                     // The prefix is the name up to its last dot, so "configParam.ecu(1).name =
                     // ..." gives "configParam.ecu(1)".
-                    int idx = line.LastIndexOf('.', lenghtOfName);
+                    int idx = line.LastIndexOf('.', lastNameCharIndex);
                     // With no dot, the whole name is the prefix.
-                    if (idx == -1) idx = lenghtOfName + 1;
+                    if (idx == -1) idx = lastNameCharIndex + 1;
 
                     string itemPrefix = line.Substring(0, idx);
                     // A blank line is inserted whenever the prefix changes, so the assignments of
@@ -256,24 +256,19 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         /// <param name="obj">The element itself</param>
         private void PrintObject(string Name, object obj)
         {
-            IWritable elem;
-            IList<IWritable> list;
             // IWritable is checked before the list and array cases, so an object implementing more
             // than one of them is always printed as a structure.
             if (obj is IWritable)
             {
-                elem = (IWritable)obj;
-                Print(Name, elem);
+                Print(Name, (IWritable)obj);
             }
             else if (obj is IList<IWritable>)
             {
-                list = (IList<IWritable>)obj;
-                PrintList(Name, list);
+                PrintList(Name, (IList<IWritable>)obj);
             }
             else if (obj.GetType().IsArray)
             {
-                Array a = (Array)obj;
-                PrintArray(Name, a);
+                PrintArray(Name, (Array)obj);
             }
             else
             {
@@ -419,11 +414,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         /// <param name="title">The string of title which to put</param>
         private void PrintTitle(string title)
         {
-            string hashmarkLine = new string('=', 70);
+            string separatorLine = new string('=', 70);
             WriteCodeLine(" ");
-            WriteCodeLine("% " + hashmarkLine);
+            WriteCodeLine("% " + separatorLine);
             WriteCodeLine("% " + title);
-            WriteCodeLine("% " + hashmarkLine);
+            WriteCodeLine("% " + separatorLine);
         }
 
         /// <summary>
@@ -435,11 +430,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             // settings.
             base.ClearDataStructure();
             // The generator version in the settings is the version of this assembly.
-            System.Reflection.AssemblyName an = new System.Reflection.AssemblyName(Assembly.GetExecutingAssembly().FullName);
+            AssemblyName assemblyName = new AssemblyName(Assembly.GetExecutingAssembly().FullName);
             m_GeneratorSettings = new Internal.SLDataGeneratorSettings(
                             m_SendMessage,
                             "SLDataGenerator",
-                            an.Version.ToString(),
+                            assemblyName.Version.ToString(),
                             ".",
                             String.Empty,
                             String.Empty,
