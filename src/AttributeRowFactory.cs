@@ -13,8 +13,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator {
 		}
 
 		public static IAttributeRow CreateAttributeRow(String Name, Object Value, RowType type, String Title, String Comment) {
-			// A null value is swapped for an empty default of its row type, so an array row
-			// becomes an empty array and a number row becomes 0. Other row types keep null.
+			// A null value is swapped for an empty default of its row type: an empty array, 0, an
+			// empty string or an empty list.
 			if(Value == null)
 				switch(type) {
 				case RowType.Array:
