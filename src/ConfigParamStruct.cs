@@ -62,10 +62,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             txStaticFrameSW = CreateDisableableFrameList(true, ConfigDS);
 
             Controllers = new List<IWritable>();
-            IList<IElement> cc = ConfigDS.GetElements(EElementType.ControllerConfiguration);
-            if (cc != null)
+            IList<IElement> controllerConfigs = ConfigDS.GetElements(EElementType.ControllerConfiguration);
+            if (controllerConfigs != null)
             {
-                foreach (IElement controller in cc)
+                foreach (IElement controller in controllerConfigs)
                 {
                     Controllers.Add(new ControllerStruct(controller));
                 }
@@ -452,9 +452,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         {
             // A signal instance counts as XCP-only when every sibling instance of the same signal
             // mapping lies in an XCP frame; an empty sibling list returns true.
-            foreach (IElement sigSigInst in configSigInst.GetParents(EElementType.SignalToSignalInstanceMapping)[0].GetChilds(EElementType.SignalInstance))
+            foreach (IElement siblingSigInst in configSigInst.GetParents(EElementType.SignalToSignalInstanceMapping)[0].GetChilds(EElementType.SignalInstance))
             {
-                IElement frame = sigSigInst.GetParents(EElementType.ConfigurationFrame)[0];
+                IElement frame = siblingSigInst.GetParents(EElementType.ConfigurationFrame)[0];
                 if (!IsXcpFrame(frame))
                 {
                     return false;
@@ -609,23 +609,23 @@ namespace torneTec.FlexRayMM.SLDataGenerator
             // The subtraction runs on uint values and is then cast to int, so a smaller BoardNo
             // wraps to a large uint that casts back to a negative int; e.g. 1 - 2 becomes
             // uint.MaxValue, which casts to -1.
-            int compelem = (int)(BoardNo - other.BoardNo);
-            if (compelem == 0)
+            int compareResult = (int)(BoardNo - other.BoardNo);
+            if (compareResult == 0)
             {
-                compelem = (int)(ControllerNo - other.ControllerNo);
+                compareResult = (int)(ControllerNo - other.ControllerNo);
             }
-            return compelem;
+            return compareResult;
         }
 
         public int CompareTo(object obj)
         {
-            ControllerStruct co = obj as ControllerStruct;
-            if (co != null)
+            ControllerStruct other = obj as ControllerStruct;
+            if (other != null)
             {
-                return this.CompareTo(co);
+                return this.CompareTo(other);
 
             }
-            // A non-ControllerStruct always sorts before this one, which keeps Sort from throwing
+            // A non-ControllerStruct always sorts after this one, which keeps Sort from throwing
             // on mixed lists.
             return -1;
         }

@@ -26,7 +26,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator {
 			// The index lists must exist before GetAttributeRows is called. Warnings are sent
 			// during construction, not when writing.
 			CreateFrameIndexLists(out txFrames, out rxFrames, out txFramesAlgorithm, out rxFramesAlgorithm);
-			SendWaningsIfNecessary(settings, sendMessage);
+			SendWarningsIfNecessary(settings, sendMessage);
 		}
 
 		public IList<IAttributeRow> GetAttributeRows() {
@@ -102,7 +102,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator {
 			return list.ToArray();
 		}
 
-		private void SendWaningsIfNecessary(SLDataGeneratorSettings settings, SendMessage sendMessage) {
+		private void SendWarningsIfNecessary(SLDataGeneratorSettings settings, SendMessage sendMessage) {
 			// Paths are checked only when at least one checksum algorithm is configured. A missing
 			// header file or include directory is reported as an error, and construction goes on.
 			if(settings.CrcAlgorithms.Count > 0) {

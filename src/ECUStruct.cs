@@ -56,10 +56,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         /// </summary>
         public static IElement GetConnectedApplicationTask(IElement Port)
         {
-            IList<IElement> connectedByeSwComponentTypeInstanceRef = Port.GetParents(EElementType.ECUAPP_SwComponentTypeInstance);
-            if (connectedByeSwComponentTypeInstanceRef != null && connectedByeSwComponentTypeInstanceRef.Count > 0)
+            IList<IElement> connectedSwComponentTypeInstances = Port.GetParents(EElementType.ECUAPP_SwComponentTypeInstance);
+            if (connectedSwComponentTypeInstances != null && connectedSwComponentTypeInstances.Count > 0)
             {
-                IList<IElement> connectedApplTask = connectedByeSwComponentTypeInstanceRef[0].GetParents(EElementType.ECUAPP_ApplicationTask);
+                IList<IElement> connectedApplTask = connectedSwComponentTypeInstances[0].GetParents(EElementType.ECUAPP_ApplicationTask);
                 if (connectedApplTask != null && connectedApplTask.Count > 0)
                 {
                     return connectedApplTask[0];

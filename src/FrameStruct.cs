@@ -181,15 +181,15 @@ namespace torneTec.FlexRayMM.SLDataGenerator
     {
       get
       {
-        IList<IElement> controllers = m_Frame.GetParents(EElementType.Frame);
+        IList<IElement> parentFrames = m_Frame.GetParents(EElementType.Frame);
         // only frames from cluster layers are considered, Not possible to map a frame to
         // controller if the configFrame is from task layers. For this case we have channelID
         // and no controller level is defined for the master
-        if (controllers != null && controllers.Count > 0)
+        if (parentFrames != null && parentFrames.Count > 0)
         {
           // Assumes the first parent frame has at least one controller parent; an empty list would
           // throw.
-          return controllers[0].GetParents(EElementType.Controller)[0].ShortName;
+          return parentFrames[0].GetParents(EElementType.Controller)[0].ShortName;
         }
         // In this case controller level will not be added to the any
         // tree (see *_Signal_list and *_Monitor_list).
@@ -248,9 +248,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         {
           foreach (IElement node in p_Nodes)
           {
-            IList<IElement> switchCode = 
+            IList<IElement> switchCodePdus = 
               node.GetChilds(EElementType.SwitchCodePduInstance);
-            if (switchCode != null && switchCode.Count > 0)
+            if (switchCodePdus != null && switchCodePdus.Count > 0)
             {
               return true; 
             }
@@ -291,9 +291,9 @@ namespace torneTec.FlexRayMM.SLDataGenerator
       }
 
       int manipulableFieldsCount = 0;
-      object variable = m_Frame.GetParameter(confFramePropertyName).Value;
+      object flagValue = m_Frame.GetParameter(confFramePropertyName).Value;
       // Null or non-bool values count as not manipulable.
-      if (variable as bool? == true)
+      if (flagValue as bool? == true)
       {
         manipulableFieldsCount++;
       }
@@ -301,8 +301,8 @@ namespace torneTec.FlexRayMM.SLDataGenerator
       var subframes = m_Frame.GetParents(subframeElementType);
       foreach (var subframe in subframes)
       {
-        variable = subframe.GetParameter(subframePropertyName).Value;
-        if (variable as bool? == true)
+        flagValue = subframe.GetParameter(subframePropertyName).Value;
+        if (flagValue as bool? == true)
         {
           manipulableFieldsCount++;
           // At most one subframe is counted, so the frame flag plus any subframe gives a maximum
@@ -454,15 +454,15 @@ namespace torneTec.FlexRayMM.SLDataGenerator
       int delta = other.IsDynamicEventSendFrame().CompareTo(this.IsDynamicEventSendFrame());
       if (delta == 0)
       {
-        int tmp = (int)other.m_ECUFrame.GetParameter("SlotId").Value;
-        int tmp2 = (int)this.m_ECUFrame.GetParameter("SlotId").Value;
+        int otherValue = (int)other.m_ECUFrame.GetParameter("SlotId").Value;
+        int thisValue = (int)this.m_ECUFrame.GetParameter("SlotId").Value;
         // Subtraction gives ascending slot order; equal slots fall through to base cycle.
-        delta = tmp2 - tmp;
+        delta = thisValue - otherValue;
         if (delta == 0)
         {
-          tmp = (int)other.m_ECUFrame.GetParameter("BaseCycle").Value;
-          tmp2 = (int)this.m_ECUFrame.GetParameter("BaseCycle").Value;
-          delta = tmp2 - tmp;
+          otherValue = (int)other.m_ECUFrame.GetParameter("BaseCycle").Value;
+          thisValue = (int)this.m_ECUFrame.GetParameter("BaseCycle").Value;
+          delta = thisValue - otherValue;
         }
       }
       return delta;
@@ -551,10 +551,10 @@ namespace torneTec.FlexRayMM.SLDataGenerator
       foreach (IElement subframe in GetSwitchCodeSortedSubframes())
       {
         string triggeringType = "";
-        object temp = subframe.GetParameter("FrameTriggeringType").Value;
-        if (temp != null)
+        object triggeringTypeValue = subframe.GetParameter("FrameTriggeringType").Value;
+        if (triggeringTypeValue != null)
         {
-          EFrameTriggeringType frameTriggeringType = (EFrameTriggeringType)temp;
+          EFrameTriggeringType frameTriggeringType = (EFrameTriggeringType)triggeringTypeValue;
           switch (frameTriggeringType)
           {
             // Subframe types map double-channel triggering to the "SD" codes; any other or missing

@@ -72,7 +72,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
 
       rows.Add(AttributeRowFactory.CreateAttributeRow(
         "platform",
-        Plattform,
+        Platform,
         RowType.String));
 
       // Network file rows sit between platform and user text, keeping the row order stable.
@@ -158,7 +158,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         RowType.String));
     }
 
-    private string Plattform
+    private string Platform
     {
       get
       {

@@ -25,7 +25,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator {
 		}
 
 		/// <summary>
-		/// Anything that is not a NamedElementStruct, null included, sorts before this instance.
+		/// Anything that is not a NamedElementStruct, null included, sorts after this instance.
 		/// </summary>
 		public int CompareTo(Object obj) {
 			NamedElementStruct other = obj as NamedElementStruct;

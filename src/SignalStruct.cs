@@ -52,13 +52,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator
                 }
 
                 // Ports are matched by reference equality of their ECURef values, not by ID.
-                IElement port = this.m_ConfigPort.GetParameter("ECURef").Value as IElement;
+                IElement portEcu = this.m_ConfigPort.GetParameter("ECURef").Value as IElement;
 
                 foreach (IElement configPort in configPorts)
                 {
                     foreach (IElement curPort in configPort.GetParents(m_ConfigPort.Type))
                     { 
-                        if (curPort.GetParameter("ECURef").Value == port)
+                        if (curPort.GetParameter("ECURef").Value == portEcu)
                         {
                             return (bool)curPort.GetParameter("SLBlockGeneration").Value;
                         }
@@ -91,13 +91,13 @@ namespace torneTec.FlexRayMM.SLDataGenerator
                     configPorts = configSignal.GetChilds(EElementType.ConfigPort);
                 }
 
-                IElement port = this.m_ConfigPort.GetParameter("ECURef").Value as IElement;
+                IElement portEcu = this.m_ConfigPort.GetParameter("ECURef").Value as IElement;
 
                 foreach (IElement configPort in configPorts)
                 {
                     foreach (IElement curPort in configPort.GetParents(EElementType.ReceiveConfigPort))
                     {
-                        if (curPort.GetParameter("ECURef").Value == port)
+                        if (curPort.GetParameter("ECURef").Value == portEcu)
                         {
                             return (bool)curPort.GetParameter("ReadStatusPort").Value;
                         }
@@ -292,7 +292,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator
 
             string sltype = (signalType == EDataTypes.ASCII) ? "ASCII" :
                             (signalType == EDataTypes.Other) ? "Other" :
-                                   ((EDataTypes)signalType).ToString().ToLower();
+                                   signalType.ToString().ToLower();
 
             return sltype;
         }

@@ -191,11 +191,11 @@ namespace torneTec.FlexRayMM.SLDataGenerator
                 {
                     // A missing or non-int DataCaptureId is written as service number 0, as are
                     // all tasks that are not application tasks.
-                    var iD = m_Task.GetParameter("DataCaptureId").Value as int?;
-                    if (iD == null)
+                    var dataCaptureId = m_Task.GetParameter("DataCaptureId").Value as int?;
+                    if (dataCaptureId == null)
                         return 0;
                     else
-                        return iD.GetValueOrDefault();
+                        return dataCaptureId.GetValueOrDefault();
                 }
                 
                 return 0;

@@ -106,19 +106,19 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         {
             get
             {
-                double[] array;
+                double[] cycleTimes;
                 if (this.m_ECUFrame.GetParameter("RepeatingTimeRange").Value != null)
                 {
-                    array = new double[]
+                    cycleTimes = new double[]
                     {
                         (double)this.m_ECUFrame.GetParameter("RepeatingTimeRange").Value
                     };
                 }
                 else
                 {
-                    array = new double[1];
+                    cycleTimes = new double[1];
                 }
-                return array;
+                return cycleTimes;
             }
         }
 
@@ -267,18 +267,18 @@ namespace torneTec.FlexRayMM.SLDataGenerator
         /// </summary>
         public int CompareTo(XCPFrameStruct other)
         {
-            int num = this.ElementID.CompareTo(other.ElementID);
-            if (num == 0) {
+            int compareResult = this.ElementID.CompareTo(other.ElementID);
+            if (compareResult == 0) {
                 int otherValue = (int)other.m_ECUFrame.GetParameter ("SlotId").Value;
                 int thisValue = (int)this.m_ECUFrame.GetParameter ("SlotId").Value;
-                num = thisValue - otherValue;
-                if (num == 0) {
+                compareResult = thisValue - otherValue;
+                if (compareResult == 0) {
                     otherValue = (int)other.m_ECUFrame.GetParameter ("BaseCycle").Value;
                     thisValue = (int)this.m_ECUFrame.GetParameter ("BaseCycle").Value;
-                    num = thisValue - otherValue;
+                    compareResult = thisValue - otherValue;
                 }
             }
-            return num;
+            return compareResult;
         }
 
         public int CompareTo(object obj)
