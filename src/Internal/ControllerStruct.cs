@@ -196,7 +196,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
     public int CompareTo(object obj)
     {
       ControllerStruct controllerStruct = obj as ControllerStruct;
-      // Anything that is not a ControllerStruct, including null, sorts before this instance.
+      // Anything that is not a ControllerStruct, including null, sorts after this instance.
       return controllerStruct != null ? this.CompareTo(controllerStruct) : -1;
     }
 

@@ -129,7 +129,7 @@ namespace torneTec.FlexRayMM.SLDataGenerator.Internal
       if (obj is MembershipStruct)
         return this.CompareTo(obj as MembershipStruct);
 
-      // Anything that is not a MembershipStruct, including null, sorts before this instance.
+      // Anything that is not a MembershipStruct, including null, sorts after this instance.
       return -1;
     }
 
